@@ -1,0 +1,95 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+public class SocialStuff : MonoBehaviour 
+{
+    public Button connectButton;
+    public bool hideLogInIfLoggedIn;
+    public Text debug;
+    public Image debugImage;
+    
+
+    public GameObject inviteListFriendPrefab;
+    public RectTransform inviteListContainer;
+
+    public GameObject[] showIfLoggedIn;
+    public GameObject[] hideIfLoggedIn;
+
+    public bool loadFriends;
+
+    public Sprite fbLogIn;
+    public Sprite fbLogOut;
+    LocalizationAssistant locAss;
+    
+	void Awake () 
+    {
+        locAss = GetComponent<LocalizationAssistant>();
+	}
+
+    public void LogInOut()
+    {
+    }
+
+    public void ShareScore() 
+    {
+        AnalyticsAndAdsAssistant.main.LogGameEvent("ShareScore", string.Empty);
+    }
+
+    public void Invite()
+    {
+        AnalyticsAndAdsAssistant.main.LogGameEvent("Invite", string.Empty);
+    }
+
+    private void InitComplete()
+    {
+        
+    }
+
+    private void LogInChanged(bool loggedin)
+    {
+        for (int i = 0; i< showIfLoggedIn.Length; ++i)
+        {
+            showIfLoggedIn[i].SetActive(loggedin);
+        }
+
+
+        for (int i = 0; i < hideIfLoggedIn.Length; ++i)
+        {
+            hideIfLoggedIn[i].SetActive(!loggedin);
+        }
+
+        if (connectButton != null)
+        {
+            if (SceneManager.GetActiveScene().buildIndex == 0)
+            {
+                connectButton.GetComponent<Image>().sprite = loggedin ? fbLogOut : fbLogIn;
+            }
+        }
+
+    }
+
+
+    IEnumerator LoadPic(Friend f)
+    {
+        WWW www = new WWW(f.picUrl);
+        yield return www;
+
+
+        int ind = GameModel.Instance.friendCache.IndexOf(f);
+        if (GameModel.Instance.friendCache.Count > ind + 1)
+            StartCoroutine(LoadPic(GameModel.Instance.friendCache[ind + 1]));
+    }
+
+    int currentLoading;
+
+    public struct Friend
+    {
+        public string name;
+        public string picUrl;
+        public string id;
+        public Texture2D pic;
+        
+    }
+}
