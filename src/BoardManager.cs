@@ -343,11 +343,11 @@ public class BoardManager : MonoBehaviour {
 	private int GetPointsForRemove() {
 		int pts = pointsForRemoveBase;
 		// The middle band adds 10 per tenth of bonus. For example, 0.35 gives 100 + 30 = 130. At
-		// 0.1 or below only the base is paid, and from 0.9 a flat 300 in total.
+		// 0.1 or below only the base is paid, and from 0.9 four times the base, 400 in total.
 		if (chainBonus > 0.1 && chainBonus < 0.9f) {
 			pts += Mathf.FloorToInt(chainBonus * 10f) * 10;
 		} else if (chainBonus >= 0.9f) {
-			pts += 200; // combo! QUADRUPLE
+			pts += pointsForRemoveBase * 3; // combo! QUADRUPLE
 		}
 		return pts;
 	}
@@ -512,10 +512,10 @@ public class BoardManager : MonoBehaviour {
 		string[] states = PlayerPrefs.GetString("LastRemovedList", string.Empty).Split(',');
 		int count = PlayerPrefs.GetInt("LastTileCount", 0);
 		int score = PlayerPrefs.GetInt("LastScore", 0);
-		// The saved state is applied only if both lists match the current tile count. The saved
-		// level name is not compared here. A split of an empty string gives one element, so a
-		// board with one tile could pass this check.
-		if (count > 0 && types.Length == states.Length && types.Length == tileSet.Count) {
+		// The saved state is applied only if it was saved for this level and both lists match the
+		// current tile count. A split of an empty string gives one element, so a board with one
+		// tile could pass the count check.
+		if (PlayerPrefs.GetString("LastLevel", string.Empty) == GameModel.activeLevel && count > 0 && types.Length == states.Length && types.Length == tileSet.Count) {
 			GameModel.Instance.Score = score;
 			tileCount = count;
 			for (int i = 0; i < tileSet.Count; i++) {

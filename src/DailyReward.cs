@@ -11,7 +11,13 @@ public class DailyReward : MonoBehaviour
 	void Start () 
     {
         string reward = rewards[(GameModel.daysInRow - 1) % rewards.Length];
-
-		
+        if (GameModel.Instance.DailyRewardClaimed())
+        {
+            gameObject.SetActive(false);
+            return;
+        }
+        dayCount.text = GameModel.daysInRow.ToString();
+        rewardDesc.text = reward;
+        GameModel.Instance.ClaimDailyReward(reward);
 	}
 }

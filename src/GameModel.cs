@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Firebase.Analytics;
 using Firebase.RemoteConfig;
-using SocialStuff;
+using static SocialStuff;
 using Area730.Notifications;
 
 public class GameModel : MonoBehaviour
@@ -321,14 +321,14 @@ public class GameModel : MonoBehaviour
                 // Whole intervals elapsed, rounded, e.g. with a 300 s interval and 1000 s since
                 // last use this gives round(3.33) = 3 shuffles.
                 int timePassed = Mathf.RoundToInt((timeNow - lastShuffleUse) / SHUFFLE_REPLENISH_INTERVAL);
-                // Only one interval is added per tick even when several shuffles were granted, so
-                // the next ticks catch up while the count is below max.
-                lastShuffleUse += SHUFFLE_REPLENISH_INTERVAL;
                 // Caps the refill so Shuffles never goes above SHUFFLE_MAX from this path.
                 if (shuffleCount + timePassed >= SHUFFLE_MAX)
                 {
                     timePassed = SHUFFLE_MAX - shuffleCount;
                 }
+                // The clock moves on by one interval for each shuffle granted, so the next ticks
+                // do not grant the same time again.
+                lastShuffleUse += SHUFFLE_REPLENISH_INTERVAL * timePassed;
                 Shuffles += timePassed;
                 SaveParameters();
             }

@@ -95,6 +95,7 @@ public class GameUIManager : MonoBehaviour
 
     public void GoCrossPromo()
     {
+        Application.OpenURL(crossPromoLink);
     }
 
     void CrossPromoFetched(string txt)

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using Facebook.Unity;
 
 public class SocialStuff : MonoBehaviour 
 {
@@ -26,10 +27,20 @@ public class SocialStuff : MonoBehaviour
 	void Awake () 
     {
         locAss = GetComponent<LocalizationAssistant>();
+        FB.Init(InitComplete);
 	}
 
     public void LogInOut()
     {
+        if (FB.IsLoggedIn)
+        {
+            FB.LogOut();
+            LogInChanged(false);
+        }
+        else
+        {
+            FB.LogIn(() => LogInChanged(FB.IsLoggedIn));
+        }
     }
 
     public void ShareScore() 
@@ -44,7 +55,7 @@ public class SocialStuff : MonoBehaviour
 
     private void InitComplete()
     {
-        
+        LogInChanged(FB.IsLoggedIn);
     }
 
     private void LogInChanged(bool loggedin)
