@@ -342,8 +342,8 @@ public static class Scenes
         Btn("Shuffle", hud.transform, board.DoShuffle);
         Btn("Hint", hud.transform, board.ShowHint);
         Btn("Zoom", hud.transform, input.ToggleZoomMode);
-        ui.musicOff = Obj("MusicOff", Btn("Music", canvas.transform, ui.ToggleMusic).transform);
-        ui.sfxOff = Obj("SfxOff", Btn("Sfx", canvas.transform, ui.ToggleSfx).transform);
+        ui.musicOff = Label("MusicOff", Btn("Music", canvas.transform, ui.ToggleMusic).transform, "off").gameObject;
+        ui.sfxOff = Label("SfxOff", Btn("Sfx", canvas.transform, ui.ToggleSfx).transform, "off").gameObject;
         Btn("Quit", canvas.transform, ui.Quit);
 
         GameObject over = Obj("GameOver", canvas.transform, false);

@@ -1,0 +1,287 @@
+// One test a job of shared/SCOPE.md, each driving the example's scenes the way a player does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobTests
+{
+    static float Now()
+    {
+        return (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
+    }
+
+    [Fact]
+    public void Job01_StartLoadsSavedStateAndReopensUnfinishedLevel()
+    {
+        Play.Boot();
+        Assert.Equal("50", Play.Shown("Shuffles"));
+        Assert.Equal("1", Play.Shown("DayCount"));
+
+        Play.Boot(true, () =>
+        {
+            PlayerPrefs.SetInt("shuffles", 7);
+            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, 1);
+        });
+        // The saved 7 plus the second day's reward of 5.
+        Assert.Equal("12", Play.Shown("Shuffles"));
+        Assert.Equal("2", Play.Shown("DayCount"));
+
+        Play.Open(1, 2);
+        Play.Boot(false);
+        Assert.StartsWith("== GameScene", Play.Screen);
+        Assert.Equal("Two Rows", Play.Shown("LevelName"));
+    }
+
+    [Fact]
+    public void Job02_WorldListShowsStatsLocksPremiumAndOpensWorld()
+    {
+        Play.Boot(true, () => PlayerPrefs.SetInt("best_L_World 1_Level 1", 500));
+        Play.Do("press Play");
+        string screen = Play.Screen;
+        Assert.Contains("Text Title: Bamboo Garden\nText Stats: 1/3", screen);
+        Assert.Contains("Text Title: Dragon Hills\nText Stats: 0/3", screen);
+        Assert.Contains("Text Title: Golden Pack\nText Stats: 0/1\nButton Open (not interactable)\nButton Locked", screen);
+
+        Play.Do("press Locked");
+        screen = Play.Screen;
+        Assert.Contains("Text PackName: Golden Pack", screen);
+        Assert.Contains("Button Buy3\nText Price: $1.99\nText Price: $2.99\nText Price: $3.99", screen);
+        Assert.DoesNotContain("Button Open", screen);
+
+        Play.Do("press BackToWorlds", "press Open 2");
+        Assert.StartsWith("== World_2", Play.Screen);
+    }
+
+    [Fact]
+    public void Job03_LevelListShowsTitlesBestsDetailsAndNavigates()
+    {
+        Play.Boot(true, () => PlayerPrefs.SetInt("best_L_World 1_Level 2", 800));
+        Play.Do("press Play", "press Open 1");
+        Assert.Contains("Text LevelName: First Steps\nText Best: -\nText BestTitle: Best", Play.Screen);
+        Assert.Contains("Text LevelName: Two Rows\nText Best: 800", Play.Screen);
+
+        Play.Do("press Level 2");
+        string details = Play.Screen;
+        Assert.Contains("Text Title: Two Rows\nText YourBest: 800\nImage Thumb [L_World 1_Level 2]", details);
+        Assert.DoesNotContain("Text Name:", details);
+        Play.Do("press Back", "press Level 3");
+        Assert.DoesNotContain("Image Thumb", Play.Screen);
+        Play.Do("press Back", "press Next");
+        Assert.StartsWith("== World_2", Play.Screen);
+        Play.Do("press PlayFirst");
+        Assert.Equal("Bridge", Play.Shown("LevelName"));
+
+        Play.Do("press Quit");
+        Assert.StartsWith("== World_2", Play.Screen);
+        Play.Do("press Back");
+        Assert.Equal("Choose a world", Play.Shown("WorldsTitle"));
+        Play.Do("press Back");
+        Assert.Contains("Bad levels:\n\n", Play.Do("press Random"));
+        Assert.StartsWith("== GameScene", Play.Screen);
+    }
+
+    [Fact]
+    public void Job04_PlaySelectsUnselectsAndMatchesFreeTilesForPoints()
+    {
+        Play.Boot();
+        Play.Open(1, 3);
+        List<Play.TileView> tiles = Play.Tiles();
+        Assert.Equal(36, tiles.Count);
+        Assert.Equal(16, tiles.Count(t => t.Free));
+        Assert.Equal("36", Play.Shown("Tiles"));
+
+        Play.TileView blocked = tiles.Where(t => !t.Free).OrderByDescending(t => int.Parse(t.At.Split(' ')[1])).First();
+        Assert.DoesNotContain("Sound: select", Play.Do("tap " + blocked.At));
+        Play.TileView free = tiles.First(t => t.Free);
+        Assert.Contains("Sound: select", Play.Do("tap " + free.At));
+        Assert.Contains(free.Line + " (Select)", Play.Screen);
+        Play.Do("tap " + free.At);
+        Assert.DoesNotContain("(Select)", Play.Screen);
+
+        Assert.True(Play.MatchPair());
+        Assert.Equal("100", Play.Shown("Score"));
+        Assert.Equal("100", Play.Shown("Points"));
+        Assert.Equal("34", Play.Shown("Tiles"));
+        Assert.NotNull(Play.Shown("Pairs"));
+        Assert.True(Play.MatchPair());
+        Assert.Equal("220", Play.Shown("Score"));
+        Assert.Equal("32", Play.Shown("Tiles"));
+    }
+
+    [Fact]
+    public void Job05_GameOverOnWinAndOnLoss()
+    {
+        Play.Boot(true, () => PlayerPrefs.SetInt("GamesWon", 11));
+        Play.Open(1, 1);
+        while (Play.MatchPair())
+        {
+        }
+        string screen = Play.Screen;
+        Assert.Contains("Text WinTitle: You won!", screen);
+        Assert.DoesNotContain("FailTitle", screen);
+        Assert.Equal(Play.Shown("FinalScore"), Play.Shown("BestScore"));
+        Assert.Equal(int.Parse(Play.Shown("FinalScore").Replace(",", string.Empty)), PlayerPrefs.GetInt("best_L_World 1_Level 1"));
+        Assert.Contains("Text Cup:", screen);
+        Assert.Contains("Text RateUsTitle: Enjoying the game?", screen);
+        Assert.DoesNotContain("Button Restart", screen);
+        Assert.DoesNotContain("Button Shuffle", screen);
+        Play.Do("press Later", "press Next");
+        Assert.StartsWith("== World_1", Play.Screen);
+
+        Play.Do("press Back", "press Open 2", "press Level 3", "press Start");
+        Assert.Contains("Log: Failed to get good shuffle!", Play.Do("press Shuffle", "wait 1"));
+        screen = Play.Screen;
+        Assert.Contains("Text FailTitle: No more moves", screen);
+        Assert.Contains("Button Restart", screen);
+        Play.Do("press Restart");
+        Assert.DoesNotContain("GameOverTitle", Play.Screen);
+        Assert.Contains("Button Shuffle", Play.Screen);
+        Assert.Equal(4, Play.Tiles().Count);
+    }
+
+    [Fact]
+    public void Job06_HintAfterTenIdleSecondsUnlessSwitchedOff()
+    {
+        Play.Boot();
+        Play.Open(1, 1);
+        Play.Do("wait 9");
+        Assert.DoesNotContain("(Hint)", Play.Screen);
+        Play.Do("wait 2");
+        List<Play.TileView> hinted = Play.Tiles().Where(t => t.Line.EndsWith("(Hint)")).ToList();
+        Assert.Equal(2, hinted.Count);
+        Assert.Equal(hinted[0].Sprite, hinted[1].Sprite);
+
+        Play.Boot(true, () => PlayerPrefs.SetInt("Hints", 0));
+        Play.Open(1, 1);
+        Play.Do("wait 11");
+        Assert.DoesNotContain("(Hint)", Play.Screen);
+    }
+
+    [Fact]
+    public void Job07_ShuffleButtonOutOfShufflesPanelAndWatchingAnAd()
+    {
+        Play.Boot();
+        Play.Open(1, 2);
+        Assert.Contains("Sound: shuf", Play.Do("press Shuffle", "wait 1"));
+        Assert.Equal("49", Play.Shown("Shuffles"));
+        Assert.Matches("^04:[345]\\d$", Play.Shown("ShuffleTimer"));
+        Assert.Equal(16, Play.Tiles().Count);
+
+        Play.Boot(true, () =>
+        {
+            PlayerPrefs.SetInt("shuffles", 0);
+            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+        });
+        Play.Open(1, 2);
+        Play.Do("press Shuffle");
+        Assert.Equal("Out of shuffles", Play.Shown("OutOfShufflesTitle"));
+        Assert.Contains("Interstitial ad shown", Play.Do("press WatchAd", "wait 1"));
+        Assert.Equal("4", Play.Shown("Shuffles"));
+        Play.Do("press Close");
+        Assert.DoesNotContain("OutOfShufflesTitle", Play.Screen);
+    }
+
+    [Fact]
+    public void Job08_ZoomFitsAndPansTheBoard()
+    {
+        Play.Boot();
+        Play.Open(1, 3);
+        List<Play.TileView> fitted = Play.Tiles();
+        Assert.All(fitted, t => Assert.InRange(int.Parse(t.At.Split(' ')[0]), 0, 720));
+        float Spread(List<Play.TileView> tiles)
+        {
+            List<int> xs = tiles.Select(t => int.Parse(t.At.Split(' ')[0])).ToList();
+            return xs.Max() - xs.Min();
+        }
+        Assert.Contains("Sound: zoomin", Play.Do("press Zoom"));
+        List<Play.TileView> zoomed = Play.Tiles();
+        Assert.True(Spread(zoomed) > Spread(fitted) * 1.4f);
+        int x = int.Parse(zoomed[0].At.Split(' ')[0]);
+        Play.Do("drag 360 640 460 640");
+        Assert.InRange(int.Parse(Play.Tiles()[0].At.Split(' ')[0]) - x, 98, 102);
+        Assert.Contains("Sound: zoomout", Play.Do("press Zoom"));
+        Assert.Equal(fitted.Select(t => t.At), Play.Tiles().Select(t => t.At));
+    }
+
+    [Fact]
+    public void Job09_LevelInProgressResumesFromItsSavedBoard()
+    {
+        Play.Boot();
+        Play.Open(1, 1);
+        Assert.True(Play.MatchPair());
+        List<string> left = Play.Tiles().Select(t => t.Sprite).ToList();
+        Play.Boot(false);
+        Assert.Equal("First Steps", Play.Shown("LevelName"));
+        Assert.Equal("100", Play.Shown("Score"));
+        Assert.Equal(left, Play.Tiles().Select(t => t.Sprite));
+
+        // Another level with the same tile count starts from a new deal.
+        Play.Do("press Quit");
+        Play.OpenCustom("L_Custom_8", 2, 4, 1, 8, 4, 1, 14, 4, 1, 20, 4, 1, 2, 10, 1, 8, 10, 1, 14, 10, 1, 20, 10, 1);
+        Assert.Equal(8, Play.Tiles().Count);
+        Assert.Equal("8", Play.Shown("Tiles"));
+    }
+
+    [Fact]
+    public void Job10_SettingsTogglesChoicesAndSoundInGame()
+    {
+        Play.Boot();
+        Play.Do("press Settings");
+        foreach (string name in new[] { "Hints", "AutoShuffle", "ShowFree", "ShowMoves", "AutoZoom", "Notifications", "Music", "Sfx" })
+        {
+            Assert.Contains("Toggle " + name + ": on", Play.Screen);
+        }
+        Play.Do("toggle ShowMoves", "press TileSet1", "press Background1");
+        Assert.Contains("Toggle ShowMoves: off", Play.Screen);
+        Assert.Contains("Button TileSet0 (dimmed)\nButton TileSet1\n", Play.Screen + "\n");
+        Assert.Equal(0, PlayerPrefs.GetInt("ShowMoves", 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("Background"));
+        Play.Do("press Back");
+        Play.Open(1, 1);
+        Assert.All(Play.Tiles(), t => Assert.StartsWith("tiles1_", t.Sprite));
+        Assert.Null(Play.Shown("Pairs"));
+
+        Play.Do("press Sfx");
+        Assert.Equal("off", Play.Shown("SfxOff"));
+        Assert.DoesNotContain("Sound:", Play.Do("tap " + Play.Tiles()[0].At));
+        Play.Do("press Sfx", "press Music");
+        Assert.Null(Play.Shown("SfxOff"));
+        Assert.Equal("off", Play.Shown("MusicOff"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Music", 1));
+    }
+
+    [Fact]
+    public void Job11_LocalizationPicksTheSystemLanguageElseTheFirstFile()
+    {
+        Play.Boot();
+        Assert.Equal("Mahjong Solitaire", Play.Shown("MainTitle"));
+        LocalizationAssistant main = LocalizationAssistant.main;
+        Assert.Equal("Don't forget: shuffles help when you are stuck.", main.TutorialStep(1, 2));
+        Assert.Equal("Tutorial on level 4, step 1", main.TutorialStep(4, 0));
+        Assert.Equal(string.Empty, main.GetString("NoSuchKey"));
+        Assert.Contains("Warning: String missing: NoSuchKey", Play.Do());
+
+        LocalizationAssistant Load(SystemLanguage language)
+        {
+            Application.systemLanguage = language;
+            GameObject go = new GameObject("Loc");
+            go.SetActive(false);
+            LocalizationAssistant loc = go.AddComponent<LocalizationAssistant>();
+            loc.translations = new[]
+            {
+                new TextAsset("<resources><string name=\"Hi\">Hello</string></resources>") { name = "strings_English" },
+                new TextAsset("<resources><string name=\"Hi\">Szia</string><string name=\"Hi\">Hello again</string></resources>") { name = "strings_Hungarian" },
+            };
+            loc.objects = new GameObject[0];
+            go.SetActive(true);
+            Application.systemLanguage = SystemLanguage.English;
+            return loc;
+        }
+        Assert.Equal("Szia", Load(SystemLanguage.Hungarian).GetString("Hi"));
+        Assert.Contains("Duplicate translation: Hi", Play.Do());
+        Assert.Equal("Hello", Load(SystemLanguage.German).GetString("Hi"));
+    }
+}
