@@ -284,4 +284,198 @@ public class JobTests
         Assert.Contains("Duplicate translation: Hi", Play.Do());
         Assert.Equal("Hello", Load(SystemLanguage.German).GetString("Hi"));
     }
+
+    [Fact]
+    public void Job12_EuConsentFromTheGeoCheckWithTogglesAcceptAndDetails()
+    {
+        using (LocalWeb web = new LocalWeb(url => url == "http://dorteren.example/geo/iseu.php" ? "1\n" : null))
+        {
+            Play.Boot();
+            Assert.DoesNotContain("Analytics: ui_eu consent gdpr", Play.Do());
+            Assert.Equal("Your privacy", Play.Shown("ConsentTitle"));
+            Assert.DoesNotContain("Button Play", Play.Screen);
+            Assert.Equal(0, PlayerPrefs.GetInt("gdpr_anal", 1));
+
+            Play.Do("toggle Ads");
+            Assert.Contains("Button Accept (not interactable)", Play.Screen);
+            Play.Do("toggle Ads", "toggle Analytics", "toggle PersonalAds");
+            string log = Play.Do("press Details");
+            Assert.Contains("Open URL: http://dorteren.example/android_privacy.txt", log);
+            Assert.DoesNotContain("Analytics:", log);
+            Play.Do("press Accept");
+            Assert.Equal("Mahjong Solitaire", Play.Shown("MainTitle"));
+            Assert.Equal(1, PlayerPrefs.GetInt("euaccept_gdpr"));
+            Assert.Equal(1, PlayerPrefs.GetInt("gdpr_ads"));
+            log = Play.Do("press Play", "press Open 1");
+            Assert.Contains("Non-Personalized ads: 1", log);
+            Assert.DoesNotContain("Analytics:", Play.Do("press Level 1", "press Start"));
+
+            Play.Boot(false);
+            Assert.Single(web.Requests, "http://dorteren.example/geo/iseu.php");
+        }
+        using (LocalWeb web = new LocalWeb(url => "0"))
+        {
+            Play.Boot();
+            Assert.Contains("http://dorteren.example/geo/iseu.php", web.Requests);
+            Assert.Null(Play.Shown("ConsentTitle"));
+            Assert.Contains("Analytics: game_LevelStart", Play.Do("press Random"));
+        }
+    }
+
+    [Fact]
+    public void Job13_PurchasesRefusedByTheStoreOrPaidUnlockAndRemoveAds()
+    {
+        Play.Boot();
+        Play.Do("press Play", "press Locked");
+        Assert.Contains("OnPurchaseFailed: FAIL. Product: 'levelpack_1_1', PurchaseFailureReason: PaymentDeclined", Play.Do("press Buy1"));
+        Play.Do("press BackToWorlds");
+        Assert.Contains("Button Open (not interactable)", Play.Screen);
+
+        UnityEngine.Purchasing.StandInStore.PaysForTests = true;
+        Assert.Contains("ProcessPurchase: PASS. Product: 'world_22_2_2'", Play.Do("press Locked", "press Buy2"));
+        Assert.Equal(1, PlayerPrefs.GetInt("world_22_2_BOUGHT"));
+        Assert.Contains("Text Title: Golden Pack\nText Stats: 0/1\nButton Open\n", Play.Screen + "\n");
+        Assert.DoesNotContain("Button Locked", Play.Screen);
+        Play.Do("press Open 3");
+        Assert.StartsWith("== world_22_2", Play.Screen);
+        Assert.Equal("Golden Gate", Play.Do("press Level 1") == null ? null : Play.Shown("Title"));
+
+        Play.Do("press Back", "press Back", "press Back", "press Settings");
+        Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", Play.Do("press Restore"));
+        Play.Do("press Back");
+        Play.Open(1, 1);
+        UnityEngine.Object.FindObjectOfType<PurchaseManager>().BuyAdFree();
+        Assert.Equal(1, PlayerPrefs.GetInt("megvette"));
+    }
+
+    [Fact]
+    public void Job14_NotificationScheduledOnPauseOrQuitWhileShufflesAreNotFull()
+    {
+        Play.Boot(true, () =>
+        {
+            PlayerPrefs.SetInt("shuffles", 40);
+            PlayerPrefs.SetFloat("lastShuffleUse", Now() - 100);
+        });
+        string log = Play.Do("pause");
+        Assert.Contains("Notification 4567 scheduled: \"Shuffles refilled\" / \"Your shuffles are full again. Come back and play!\"", log);
+        int seconds = int.Parse(log.Split("SetNotification: ")[1].Split('\n')[0]);
+        Assert.InRange(seconds, 2900 - 40, 2900 + 40);
+        Assert.Contains("Notification 4567 cancelled", Play.Do("resume"));
+        log = Play.Do("press Exit");
+        Assert.Contains("Notification 4567 scheduled", log);
+        Assert.Contains("Application quit", log);
+
+        Play.Boot(false, () => PlayerPrefs.SetInt("Notifications", 0));
+        Assert.DoesNotContain("scheduled", Play.Do("pause"));
+        Play.Boot();
+        log = Play.Do("pause");
+        Assert.Contains("SetNotification: 0", log);
+        Assert.DoesNotContain("scheduled", log);
+    }
+
+    [Fact]
+    public void Job15_DailyRewardShownAndClaimedOncePerDay()
+    {
+        Play.Boot(true, () => PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, 1));
+        Assert.Equal("2", Play.Shown("DayCount"));
+        Assert.Equal("5 shuffles", Play.Shown("RewardDesc"));
+        Assert.Equal("55", Play.Shown("Shuffles"));
+        Play.Do("press Close");
+        Assert.Null(Play.Shown("DailyTitle"));
+
+        Play.Boot(false);
+        Assert.Null(Play.Shown("DailyTitle"));
+        Assert.Equal("55", Play.Shown("Shuffles"));
+    }
+
+    [Fact]
+    public void Job16_PanelsBackKeyCountersWindowsAndRatingYes()
+    {
+        Play.Boot(true, () =>
+        {
+            PlayerPrefs.SetInt("shuffles", 49);
+            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetInt("GamesWon", 14);
+        });
+        Play.Do("press Close", "press Play", "wait 1");
+        Assert.Equal("49", Play.Shown("Shuffles"));
+        Assert.Matches("^0[45]:\\d\\d$", Play.Shown("ShuffleTimer"));
+        Play.Do("key escape");
+        Assert.Equal("Mahjong Solitaire", Play.Shown("MainTitle"));
+        Assert.Contains("Application quit", Play.Do("key escape"));
+        PanelManager panels = UnityEngine.Object.FindObjectOfType<PanelManager>();
+        panels.ShowPanel("NoSuchPanel");
+        Assert.DoesNotContain("Button", Play.Screen);
+        Assert.DoesNotContain("Application quit", Play.Do("key escape"));
+
+        Play.Boot(false);
+        Play.Open(1, 1);
+        while (Play.MatchPair())
+        {
+        }
+        Assert.Contains("Open URL: https://play.google.com/store/apps/details?id=com.example.mahjong", Play.Do("press Yes"));
+        Assert.Null(Play.Shown("RateUsTitle"));
+        Assert.Equal(1, PlayerPrefs.GetInt("rated"));
+    }
+
+    [Fact]
+    public void Job17_SocialLogInAndOutWithShareAndInvite()
+    {
+        Play.Boot();
+        Assert.Contains("Button Connect [fbLogIn]", Play.Screen);
+        Assert.DoesNotContain("Button Invite", Play.Screen);
+        Assert.NotNull(Play.Shown("LogInHint"));
+        Assert.Contains("Facebook: logged in", Play.Do("press Connect"));
+        Assert.Contains("Button Connect [fbLogOut]", Play.Screen);
+        Assert.Null(Play.Shown("LogInHint"));
+        Assert.Contains("Analytics: game_Invite", Play.Do("press Invite"));
+        Assert.Contains("Analytics: game_ShareScore", Play.Do("press Share"));
+        Assert.Contains("Facebook: logged out", Play.Do("press Connect"));
+        Assert.Contains("Button Connect [fbLogIn]", Play.Screen);
+        Assert.DoesNotContain("Button Invite", Play.Screen);
+    }
+
+    [Fact]
+    public void Job18_LevelFileLoadValidateEditPrintCloneAndEditorPreview()
+    {
+        Play.Boot();
+        TextAsset file = Resources.Load<TextAsset>("Levels/World 1/L_World 1_Level 3");
+        LevelProfile level = new LevelProfile();
+        Assert.True(level.LoadFromText(file.text));
+        List<LevelProfile.ShortTileInfo> tiles = new List<LevelProfile.ShortTileInfo>();
+        Assert.True(level.Validate(tiles));
+        Assert.Equal(36, level.lastTileCount);
+        Assert.Equal(new[] { 1, 2, 3 }, tiles.Select(t => t.layer).Distinct().OrderBy(l => l));
+        Assert.Equal(file.text, level.ToString());
+
+        LevelProfile clone = level.GetClone();
+        clone.PutTile(0, 0, 1);
+        Assert.True(clone.Validate());
+        Assert.Equal(37, clone.lastTileCount);
+        Assert.NotEqual(level.ToString(), clone.ToString());
+        Assert.True(level.Validate());
+        Assert.Equal(36, level.lastTileCount);
+
+        Assert.False(level.LoadFromText("Name only"));
+        Assert.True(level.LoadFromText("Short\n1\n11\n11"));
+        Assert.True(level.Validate());
+        Assert.Equal(1, level.lastTileCount);
+        level.LoadFromText("Half\n1\n11\n");
+        Assert.False(level.Validate());
+
+        Play.Open(1, 3);
+        UnityEngine.Object.FindObjectOfType<BoardManager>().GenerateBoardForEditor();
+        List<GameObject> preview = EngineHost.Objects.Where(o => o.name.Contains(" @ ")).ToList();
+        Assert.Equal(36, preview.Count);
+        Assert.Equal(12, preview.Count(o => o.name.EndsWith("@ 2") || o.name.EndsWith("@ 3")));
+
+        Assert.False(GameModel.LevelFinished("L_World 1_Level 3"));
+        PlayerPrefs.SetInt("best_L_World 1_Level 3", 900);
+        Assert.True(GameModel.LevelFinished("L_World 1_Level 3"));
+        Assert.Equal(900, GameModel.Instance.BestScore("L_World 1_Level 3"));
+        Assert.False(GameModel.IsWorldUnlocked(3));
+        GameModel.UnlockWorld(3);
+        Assert.True(GameModel.IsWorldUnlocked(3));
+        Assert.False(GameModel.IsWorldUnlocked(4));
+    }
 }
