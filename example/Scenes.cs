@@ -143,8 +143,6 @@ public static class Scenes
         Button invite = Btn("Invite", main.transform, social.Invite);
         social.showIfLoggedIn = new[] { invite.gameObject };
         social.hideIfLoggedIn = new[] { Label("LogInHint", main.transform, "Log in to play with friends").gameObject };
-        social.inviteListFriendPrefab = new GameObject("InviteFriend");
-        EngineHost.MakePrefab(social.inviteListFriendPrefab);
         GameObject daily = Window("DailyReward", main.transform, true);
         DailyReward reward = daily.AddComponent<DailyReward>();
         labels = labels.Concat(Labels(daily.transform, "DailyTitle")).ToArray();

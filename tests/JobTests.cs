@@ -248,6 +248,9 @@ public class JobTests
         Assert.Equal("off", Play.Shown("SfxOff"));
         Assert.DoesNotContain("Sound:", Play.Do("tap " + Play.Tiles()[0].At));
         Play.Do("press Sfx", "press Music");
+        AudioAssistant.main.Shot2("NoSuchSound");
+        Assert.DoesNotContain("Sound:", Play.Do());
+        Assert.Contains("Sound: select", Play.Do("tap " + Play.Tiles().First(t => t.Sprite != Play.Tiles()[0].Sprite).At));
         Assert.Null(Play.Shown("SfxOff"));
         Assert.Equal("off", Play.Shown("MusicOff"));
         Assert.Equal(0, PlayerPrefs.GetInt("Music", 1));
