@@ -196,15 +196,15 @@ public class BoardManager : MonoBehaviour {
 		if (toRemove.Count > 0) {
 			// Points appear at the second tile of the pair, which is the one just clicked.
 			tileCount -= toRemove.Count;
+			AnalyticsAndAdsAssistant.main.LogGameEvent("Removed", string.Empty);
+			int pts = this.GetPointsForRemove();
+			this.ShowPointsAt(pts, this.toRemove[toRemove.Count - 1].transform.position.x, this.toRemove[toRemove.Count - 1].transform.position.y);
+			GameModel.Instance.Score += pts;
 			if (tileCount == 0) { // win
 				this.OnGameOver();
 			} else {
 				recheck = true;
 			}
-			AnalyticsAndAdsAssistant.main.LogGameEvent("Removed", string.Empty);
-			int pts = this.GetPointsForRemove();
-			this.ShowPointsAt(pts, this.toRemove[toRemove.Count - 1].transform.position.x, this.toRemove[toRemove.Count - 1].transform.position.y);
-			GameModel.Instance.Score += pts;
 			AudioAssistant.main.Shot2("clack");
 			this.IncreaseChainBonus();
 			lastMoveTime = Time.time;

@@ -122,6 +122,7 @@ public class JobTests
         string screen = Play.Screen;
         Assert.Contains("Text WinTitle: You won!", screen);
         Assert.DoesNotContain("FailTitle", screen);
+        Assert.Equal(Play.Shown("Score"), Play.Shown("FinalScore"));
         Assert.Equal(Play.Shown("FinalScore"), Play.Shown("BestScore"));
         Assert.Equal(int.Parse(Play.Shown("FinalScore").Replace(",", string.Empty)), PlayerPrefs.GetInt("best_L_World 1_Level 1"));
         Assert.Contains("Text Cup:", screen);
