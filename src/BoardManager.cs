@@ -63,6 +63,7 @@ public class BoardManager : MonoBehaviour {
 			manager.level.Validate();
 			GameModel.activeLevel = curTile.name;
 			GenerateBoard();
+			GameModel.Instance.Score = 0;
 			RestoreBoardState();
 			lastMoveTime = Time.time;
 		} else {

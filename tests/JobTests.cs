@@ -224,6 +224,7 @@ public class JobTests
         Play.OpenCustom("L_Custom_8", 2, 4, 1, 8, 4, 1, 14, 4, 1, 20, 4, 1, 2, 10, 1, 8, 10, 1, 14, 10, 1, 20, 10, 1);
         Assert.Equal(8, Play.Tiles().Count);
         Assert.Equal("8", Play.Shown("Tiles"));
+        Assert.Equal("0", Play.Shown("Score"));
     }
 
     [Fact]
