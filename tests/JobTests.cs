@@ -7,11 +7,6 @@ using Xunit;
 
 public class JobTests
 {
-    static float Now()
-    {
-        return (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
-    }
-
     [Fact]
     public void Job01_StartLoadsSavedStateAndReopensUnfinishedLevel()
     {
@@ -22,7 +17,7 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 7);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
             PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, 1);
         });
         // The saved 7 plus the second day's reward of 5.
@@ -93,7 +88,7 @@ public class JobTests
         Assert.Equal(16, tiles.Count(t => t.Free));
         Assert.Equal("36", Play.Shown("Tiles"));
 
-        Play.TileView blocked = tiles.Where(t => !t.Free).OrderByDescending(t => int.Parse(t.At.Split(' ')[1])).First();
+        Play.TileView blocked = tiles.Where(t => !t.Free).OrderByDescending(t => t.Y).First();
         Assert.DoesNotContain("Sound: select", Play.Do("tap " + blocked.At));
         Play.TileView free = tiles.First(t => t.Free);
         Assert.Contains("Sound: select", Play.Do("tap " + free.At));
@@ -174,7 +169,7 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 0);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
         });
         Play.Open(1, 2);
         Play.Do("press Shuffle");
@@ -191,18 +186,18 @@ public class JobTests
         Play.Boot();
         Play.Open(1, 3);
         List<Play.TileView> fitted = Play.Tiles();
-        Assert.All(fitted, t => Assert.InRange(int.Parse(t.At.Split(' ')[0]), 0, 720));
+        Assert.All(fitted, t => Assert.InRange(t.X, 0, 720));
         float Spread(List<Play.TileView> tiles)
         {
-            List<int> xs = tiles.Select(t => int.Parse(t.At.Split(' ')[0])).ToList();
+            List<int> xs = tiles.Select(t => t.X).ToList();
             return xs.Max() - xs.Min();
         }
         Assert.Contains("Sound: zoomin", Play.Do("press Zoom"));
         List<Play.TileView> zoomed = Play.Tiles();
         Assert.True(Spread(zoomed) > Spread(fitted) * 1.4f);
-        int x = int.Parse(zoomed[0].At.Split(' ')[0]);
+        int x = zoomed[0].X;
         Play.Do("drag 360 640 460 640");
-        Assert.InRange(int.Parse(Play.Tiles()[0].At.Split(' ')[0]) - x, 98, 102);
+        Assert.InRange(Play.Tiles()[0].X - x, 98, 102);
         Assert.Contains("Sound: zoomout", Play.Do("press Zoom"));
         Assert.Equal(fitted.Select(t => t.At), Play.Tiles().Select(t => t.At));
     }
@@ -359,7 +354,7 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 40);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now() - 100);
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 100);
         });
         string log = Play.Do("pause");
         Assert.Contains("Notification 4567 scheduled: \"Shuffles refilled\" / \"Your shuffles are full again. Come back and play!\"", log);
@@ -399,7 +394,7 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 49);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
             PlayerPrefs.SetInt("GamesWon", 14);
         });
         Play.Do("press Close", "press Play", "wait 1");

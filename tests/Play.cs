@@ -93,10 +93,18 @@ public static class Play
         return line == null ? null : line.Substring(("Text " + name + ": ").Length);
     }
 
+    /// <summary>The game's clock for shuffle refills: seconds since 2016-01-01 UTC.</summary>
+    public static float Now()
+    {
+        return (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
+    }
+
     public class TileView
     {
         public string Sprite;
         public string At;
+        public int X;
+        public int Y;
         public bool Free;
         public string Line;
     }
@@ -104,7 +112,7 @@ public static class Play
     public static List<TileView> Tiles()
     {
         return Screen.Split('\n').Where(l => l.StartsWith("Tile ")).Select(l => l.Split(' '))
-            .Select(p => new TileView { Sprite = p[1], At = p[3] + " " + p[4], Free = p[5] == "free", Line = string.Join(" ", p) }).ToList();
+            .Select(p => new TileView { Sprite = p[1], At = p[3] + " " + p[4], X = int.Parse(p[3]), Y = int.Parse(p[4]), Free = p[5] == "free", Line = string.Join(" ", p) }).ToList();
     }
 
     /// <summary>Taps two free tiles with the same face; false when there is no such pair.</summary>

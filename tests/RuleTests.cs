@@ -1,16 +1,10 @@
 // The rules, branches and error paths the jobs rest on, related cases grouped.
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class RuleTests
 {
-    static float Now()
-    {
-        return (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
-    }
-
     [Fact]
     public void TileFreedomLeftRightAboveAndMoveCounting()
     {
@@ -75,7 +69,7 @@ public class RuleTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 0);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
         });
         Play.OpenCustom("L_Stack3", stack);
         Assert.True(Play.MatchPair());
@@ -88,7 +82,7 @@ public class RuleTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 10);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now() - 1000);
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 1000);
         });
         Assert.Equal("13", Play.Shown("Shuffles"));
         Play.Do("wait 3");
@@ -98,7 +92,7 @@ public class RuleTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 49);
-            PlayerPrefs.SetFloat("lastShuffleUse", Now() - 400);
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 400);
         });
         Play.Do("wait 2");
         Assert.Equal("50", Play.Shown("Shuffles"));

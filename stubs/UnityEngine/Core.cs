@@ -96,11 +96,6 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static GameObject Instantiate(GameObject original)
-        {
-            return Instantiate<GameObject>(original);
-        }
-
         private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
             GameObject copy = new GameObject(source.name);
@@ -407,16 +402,6 @@ namespace UnityEngine
         {
             get { return parentField; }
             set { SetParent(value, true); }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
         }
 
         public Vector3 lossyScale

@@ -80,7 +80,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         public static Camera main { get { return FindObjectOfType<Camera>(); } }
