@@ -1,6 +1,7 @@
 // The engine's part that the scene files would do: the build list, and each scene composed from
 // the game's own classes with its objects, components, inspector fields and buttons wired to
 // their handlers.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -87,9 +88,10 @@ public static class Scenes
         return loc;
     }
 
-    static GameObject[] Labels(Transform parent, params string[] keys)
+    /// <summary>Labels named by their localization key, collected for LocalizationAssistant.objects.</summary>
+    static void Labels(List<GameObject> labels, Transform parent, params string[] keys)
     {
-        return keys.Select(k => Label(k, parent).gameObject).ToArray();
+        labels.AddRange(keys.Select(k => Label(k, parent).gameObject));
     }
 
     static void MainScene()
@@ -128,7 +130,8 @@ public static class Scenes
         panels.shuffleTimers = new[] { Label("ShuffleTimer", main.transform), Label("ShuffleTimer", worlds.transform) };
 
         // Main panel
-        GameObject[] labels = Labels(main.transform, "MainTitle");
+        List<GameObject> labels = new List<GameObject>();
+        Labels(labels, main.transform, "MainTitle");
         Btn("Play", main.transform, () => panels.ShowPanel("Worlds"), panels.PlayClick);
         Btn("Settings", main.transform, () => panels.ShowPanel("Settings"), panels.PlayClick);
         Button random = Btn("Random", main.transform);
@@ -145,12 +148,12 @@ public static class Scenes
         social.hideIfLoggedIn = new[] { Label("LogInHint", main.transform, "Log in to play with friends").gameObject };
         GameObject daily = Window("DailyReward", main.transform, true);
         DailyReward reward = daily.AddComponent<DailyReward>();
-        labels = labels.Concat(Labels(daily.transform, "DailyTitle")).ToArray();
+        Labels(labels, daily.transform, "DailyTitle");
         reward.dayCount = Label("DayCount", daily.transform);
         reward.rewardDesc = Label("RewardDesc", daily.transform);
 
         // Worlds panel
-        labels = labels.Concat(Labels(worlds.transform, "WorldsTitle")).ToArray();
+        Labels(labels, worlds.transform, "WorldsTitle");
         GameObject listObj = Obj("WorldList", worlds.transform);
         WorldList list = listObj.AddComponent<WorldList>();
         list.sceneNames = Worlds;
@@ -171,7 +174,7 @@ public static class Scenes
         GameObject buy = Obj("BuyPanel", listObj.transform, false);
         BuyLevelPackPanel buyPanel = buy.AddComponent<BuyLevelPackPanel>();
         buyPanel.pm = pm;
-        labels = labels.Concat(Labels(buy.transform, "BuyTitle")).ToArray();
+        Labels(labels, buy.transform, "BuyTitle");
         buyPanel.levelName = Label("PackName", buy.transform);
         buyPanel.buy1 = Btn("Buy1", buy.transform, () => buyPanel.Purchase(1));
         buyPanel.buy2 = Btn("Buy2", buy.transform, () => buyPanel.Purchase(2));
@@ -187,7 +190,7 @@ public static class Scenes
         list.loadingBar.SetActive(false);
 
         // Settings panel
-        labels = labels.Concat(Labels(settings.transform, "SettingsTitle")).ToArray();
+        Labels(labels, settings.transform, "SettingsTitle");
         foreach (string name in new[] { "Hints", "AutoShuffle", "ShowFree", "ShowMoves", "AutoZoom", "Notifications", "Music", "Sfx" })
         {
             GameObject t = Obj(name, settings.transform);
@@ -213,7 +216,7 @@ public static class Scenes
         Btn("Back", settings.transform, () => panels.ShowPanel("Main"));
 
         // EU consent panel
-        labels = labels.Concat(Labels(consent.transform, "ConsentTitle", "ConsentText")).ToArray();
+        Labels(labels, consent.transform, "ConsentTitle", "ConsentText");
         eu.theMenu = consent;
         eu.acceptAds = ConsentToggle("Ads", consent.transform, eu);
         eu.acceptPads = ConsentToggle("PersonalAds", consent.transform, eu);
@@ -221,7 +224,7 @@ public static class Scenes
         eu.acceptButton = Btn("Accept", consent.transform, eu.Accept);
         Btn("Details", consent.transform, eu.Details);
 
-        loc.objects = labels;
+        loc.objects = labels.ToArray();
     }
 
     static Toggle ConsentToggle(string name, Transform parent, EuConsentControl eu)
@@ -346,10 +349,11 @@ public static class Scenes
 
         GameObject over = Obj("GameOver", canvas.transform, false);
         ui.gameOverPanel = over;
-        GameObject[] labels = Labels(over.transform, "GameOverTitle");
+        List<GameObject> labels = new List<GameObject>();
+        Labels(labels, over.transform, "GameOverTitle");
         ui.winTitle = Label("WinTitle", over.transform);
         ui.failTitle = Label("FailTitle", over.transform);
-        labels = labels.Concat(new[] { ui.winTitle.gameObject, ui.failTitle.gameObject }).ToArray();
+        labels.AddRange(new[] { ui.winTitle.gameObject, ui.failTitle.gameObject });
         ui.scoreText = Label("FinalScore", over.transform);
         ui.bestText = Label("BestScore", over.transform);
         ui.cupImage = Label("Cup", over.transform, "(cup)").gameObject;
@@ -360,24 +364,24 @@ public static class Scenes
         Btn("Share", over.transform, social.ShareScore);
         ui.buyAdfreeButton = Btn("BuyAdfree", over.transform, pm.BuyAdFree).gameObject;
         ui.thankYou = Label("ThankYou", over.transform).gameObject;
-        labels = labels.Concat(new[] { ui.thankYou }).ToArray();
+        labels.Add(ui.thankYou);
         ui.crossPromo = Btn("CrossPromo", over.transform, ui.GoCrossPromo).gameObject;
         ui.crossPromoTitle = Label("PromoTitle", ui.crossPromo.transform);
         ui.crossPromoImg = Obj("PromoImage", ui.crossPromo.transform).AddComponent<RawImage>();
 
         ui.noMoreShufflesPanel = Window("OutOfShuffles", canvas.transform);
-        labels = labels.Concat(Labels(ui.noMoreShufflesPanel.transform, "OutOfShufflesTitle")).ToArray();
+        Labels(labels, ui.noMoreShufflesPanel.transform, "OutOfShufflesTitle");
         Btn("WatchAd", ui.noMoreShufflesPanel.transform, ui.WatchAdForShuffles);
         ui.noAdsAvailable = Window("NoAds", ui.noMoreShufflesPanel.transform);
-        labels = labels.Concat(Labels(ui.noAdsAvailable.transform, "NoAdsTitle")).ToArray();
+        Labels(labels, ui.noAdsAvailable.transform, "NoAdsTitle");
 
         ui.rateUsPanel = Window("RateUs", canvas.transform);
         RatingControl rating = ui.rateUsPanel.AddComponent<RatingControl>();
         WindowUtil rateWindow = ui.rateUsPanel.GetComponent<WindowUtil>();
-        labels = labels.Concat(Labels(ui.rateUsPanel.transform, "RateUsTitle")).ToArray();
+        Labels(labels, ui.rateUsPanel.transform, "RateUsTitle");
         Btn("Later", ui.rateUsPanel.transform, rating.RateLater, rateWindow.Deactivate);
         Btn("Yes", ui.rateUsPanel.transform, rating.RateYes, rateWindow.Deactivate);
 
-        loc.objects = labels;
+        loc.objects = labels.ToArray();
     }
 }
