@@ -133,7 +133,7 @@ public static class Host
         }
     }
 
-    /// <summary>What a player would see: texts, buttons, toggles and, in GameScene, the tiles.</summary>
+    /// <summary>What a player would see: texts, buttons, toggles, music and, in GameScene, the tiles.</summary>
     public static string ScreenText()
     {
         StringBuilder sb = new StringBuilder("== " + SceneManager.GetActiveScene().name + " ==\n");
@@ -157,6 +157,10 @@ public static class Host
             {
                 sb.AppendLine("Toggle " + o.name + ": " + (toggle.isOn ? "on" : "off"));
             }
+            foreach (AudioSource source in o.GetComponents<AudioSource>().Where(a => a.enabled && a.clip != null))
+            {
+                sb.AppendLine("Music " + source.clip.name + ": " + (source.mute ? "off" : "on"));
+            }
             Image picture = o.GetComponent<Image>();
             if (picture != null && button == null && picture.enabled && (picture.sprite != null || picture.fillAmount < 1))
             {
@@ -172,7 +176,8 @@ public static class Host
                 Sprite sprite = t.GetComponentsInChildren<SpriteRenderer>()[1].sprite;
                 string anim = t.GetComponent<Animator>().LastTrigger;
                 sb.AppendLine("Tile " + (sprite != null ? sprite.name : "none") + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y)
-                    + (t.IsSelectable() ? " free" : " blocked") + (anim == "Select" || anim == "Hint" ? " (" + anim + ")" : string.Empty));
+                    + (t.IsSelectable() ? " free" : " blocked") + (t.GetComponent<Animator>().GetBool("Selectable") ? string.Empty : " (dimmed)")
+                    + (anim == "Select" || anim == "Hint" ? " (" + anim + ")" : string.Empty));
             }
         }
         return sb.ToString().TrimEnd();

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 public static class Scenes
 {
     public static readonly string[] Worlds = { "World_1", "World_2", "world_22_2" };
+    static readonly string[] PremiumWorlds = { "world_22_2" };
 
     /// <summary>Registers the build list: Main = 0, GameScene = 1, then one scene per world.</summary>
     public static void Register()
@@ -53,11 +54,15 @@ public static class Scenes
         return b;
     }
 
-    static GameObject Window(string name, Transform parent, bool active = false)
+    static GameObject Window(string name, Transform parent, bool active = false, UnityAction onClose = null)
     {
         GameObject go = Obj(name, parent, active);
         WindowUtil w = go.AddComponent<WindowUtil>();
-        Btn("Close", go.transform, w.Deactivate);
+        Button close = Btn("Close", go.transform, w.Deactivate);
+        if (onClose != null)
+        {
+            close.onClick.AddListener(onClose);
+        }
         return go;
     }
 
@@ -103,6 +108,7 @@ public static class Scenes
         {
             model.AddComponent<AudioSource>();
         }
+        model.GetComponents<AudioSource>()[2].clip = Clip("music");
         audio.clack = new[] { Clip("clack") };
         audio.click = new[] { Clip("click") };
         audio.shuf = new[] { Clip("shuf") };
@@ -136,7 +142,7 @@ public static class Scenes
         Btn("Settings", main.transform, () => panels.ShowPanel("Settings"), panels.PlayClick);
         Button random = Btn("Random", main.transform);
         RandomLevelButton randomLevel = random.gameObject.AddComponent<RandomLevelButton>();
-        randomLevel.levels = LevelFiles(string.Empty);
+        randomLevel.levels = Worlds.Except(PremiumWorlds).SelectMany(w => LevelFiles(w.Replace('_', ' '))).ToArray();
         random.onClick.AddListener(randomLevel.StartRandomLevel);
         Btn("Exit", main.transform, panels.ExitGame);
         social.connectButton = Btn("Connect", main.transform, social.LogInOut);
@@ -157,7 +163,7 @@ public static class Scenes
         GameObject listObj = Obj("WorldList", worlds.transform);
         WorldList list = listObj.AddComponent<WorldList>();
         list.sceneNames = Worlds;
-        list.premiumScenes = new[] { "world_22_2" };
+        list.premiumScenes = PremiumWorlds;
         list.worldList = Obj("List", listObj.transform);
         GameObject container = Obj("Container", list.worldList.transform);
         list.container = container.AddComponent<RectTransform>();
@@ -262,7 +268,11 @@ public static class Scenes
         Label("BestTitle", item.transform);
         EngineHost.MakePrefab(item);
         list.levelListItemPrefab = item;
-        Btn("Next", list.levelScroll.transform, list.NextWorld);
+        int next = System.Array.IndexOf(Worlds, world) + 1;
+        if (next < Worlds.Length && !PremiumWorlds.Contains(Worlds[next]))
+        {
+            Btn("Next", list.levelScroll.transform, list.NextWorld);
+        }
         Btn("PlayFirst", list.levelScroll.transform).gameObject.AddComponent<LevelButton>().level = list.levelFiles[0];
 
         GameObject details = Obj("Details", root.transform, false);
@@ -282,6 +292,7 @@ public static class Scenes
         }
         Btn("Start", details.transform, list.StartGame);
         list.inviteButton = Btn("Invite", details.transform, social.Invite).gameObject;
+        social.showIfLoggedIn = new[] { list.inviteButton };
         Btn("Back", root.transform, list.BackButton);
         loc.objects = new GameObject[0];
     }
@@ -296,6 +307,7 @@ public static class Scenes
         GameObject cam = Obj("Main Camera", null);
         cam.transform.position = new Vector3(0, 0, -10);
         Camera camera = cam.AddComponent<Camera>();
+        camera.orthographicSize = 10;
         SpriteRenderer background = Obj("Background", null).AddComponent<SpriteRenderer>();
 
         GameObject tile = Obj("Tile", null);
@@ -369,10 +381,11 @@ public static class Scenes
         ui.crossPromoTitle = Label("PromoTitle", ui.crossPromo.transform);
         ui.crossPromoImg = Obj("PromoImage", ui.crossPromo.transform).AddComponent<RawImage>();
 
-        ui.noMoreShufflesPanel = Window("OutOfShuffles", canvas.transform);
+        UnityAction backToGame = () => hud.SetActive(true);
+        ui.noMoreShufflesPanel = Window("OutOfShuffles", canvas.transform, false, backToGame);
         Labels(labels, ui.noMoreShufflesPanel.transform, "OutOfShufflesTitle");
-        Btn("WatchAd", ui.noMoreShufflesPanel.transform, ui.WatchAdForShuffles);
-        ui.noAdsAvailable = Window("NoAds", ui.noMoreShufflesPanel.transform);
+        Btn("WatchAd", ui.noMoreShufflesPanel.transform, ui.WatchAdForShuffles, () => ui.noMoreShufflesPanel.SetActive(false), backToGame);
+        ui.noAdsAvailable = Window("NoAds", canvas.transform);
         Labels(labels, ui.noAdsAvailable.transform, "NoAdsTitle");
 
         ui.rateUsPanel = Window("RateUs", canvas.transform);

@@ -529,6 +529,7 @@ public class BoardManager : MonoBehaviour {
 			}
 			UpdateBoardSprites();
 			CheckMoves();
+			this.OnTileCountChange();
 		}
 	}
 

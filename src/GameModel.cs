@@ -318,9 +318,9 @@ public class GameModel : MonoBehaviour
             float timeNow = (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
             if (timeNow - lastShuffleUse > SHUFFLE_REPLENISH_INTERVAL && shuffleCount < SHUFFLE_MAX)
             {
-                // Whole intervals elapsed, rounded, e.g. with a 300 s interval and 1000 s since
-                // last use this gives round(3.33) = 3 shuffles.
-                int timePassed = Mathf.RoundToInt((timeNow - lastShuffleUse) / SHUFFLE_REPLENISH_INTERVAL);
+                // Whole intervals elapsed, e.g. with a 300 s interval and 1000 s since last use
+                // this gives floor(3.33) = 3 shuffles.
+                int timePassed = Mathf.FloorToInt((timeNow - lastShuffleUse) / SHUFFLE_REPLENISH_INTERVAL);
                 // Caps the refill so Shuffles never goes above SHUFFLE_MAX from this path.
                 if (shuffleCount + timePassed >= SHUFFLE_MAX)
                 {

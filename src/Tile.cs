@@ -42,7 +42,7 @@ public class Tile : MonoBehaviour
 
     public void InitTile(int layer_, int x_, int y_, int _layerIndex)
     {
-        anim.SetBool("Selectable", false);
+        anim.SetBool("Selectable", PlayerPrefs.GetInt("ShowFree", 1) == 0);
         anim.CrossFade("TileNonSelectable",0);
 
         wrapper.transform.localPosition = Vector3.zero;

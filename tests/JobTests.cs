@@ -66,6 +66,8 @@ public class JobTests
         Assert.DoesNotContain("Image Thumb", Play.Screen);
         Play.Do("press Back", "press Next");
         Assert.StartsWith("== World_2", Play.Screen);
+        // The next scene is the premium world, so World_2 offers no Next.
+        Assert.DoesNotContain("Button Next", Play.Screen);
         Play.Do("press PlayFirst");
         Assert.Equal("Bridge", Play.Shown("LevelName"));
 
@@ -74,6 +76,7 @@ public class JobTests
         Play.Do("press Back");
         Assert.Equal("Choose a world", Play.Shown("WorldsTitle"));
         Play.Do("press Back");
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectOfType<RandomLevelButton>().levels, l => l.name.StartsWith("L_World 22_2"));
         Assert.Contains("Bad levels:\n\n", Play.Do("press Random"));
         Assert.StartsWith("== GameScene", Play.Screen);
     }
@@ -86,6 +89,7 @@ public class JobTests
         List<Play.TileView> tiles = Play.Tiles();
         Assert.Equal(36, tiles.Count);
         Assert.Equal(16, tiles.Count(t => t.Free));
+        Assert.All(tiles, t => Assert.Equal(!t.Free, t.Line.Contains("(dimmed)")));
         Assert.Equal("36", Play.Shown("Tiles"));
 
         Play.TileView blocked = tiles.Where(t => !t.Free).OrderByDescending(t => t.Y).First();
@@ -174,17 +178,22 @@ public class JobTests
         Play.Open(1, 2);
         Play.Do("press Shuffle");
         Assert.Equal("Out of shuffles", Play.Shown("OutOfShufflesTitle"));
+        Assert.DoesNotContain("Button Hint", Play.Screen);
+        Play.Do("press Close");
+        Assert.Null(Play.Shown("OutOfShufflesTitle"));
+        Assert.Contains("Button Shuffle\nButton Hint\nButton Zoom", Play.Screen);
+        Play.Do("press Shuffle");
         Assert.Contains("Interstitial ad shown", Play.Do("press WatchAd", "wait 1"));
         Assert.Equal("4", Play.Shown("Shuffles"));
-        Play.Do("press Close");
-        Assert.DoesNotContain("OutOfShufflesTitle", Play.Screen);
+        Assert.Null(Play.Shown("OutOfShufflesTitle"));
+        Assert.Contains("Sound: zoomin", Play.Do("press Hint", "press Zoom"));
     }
 
     [Fact]
     public void Job08_ZoomFitsAndPansTheBoard()
     {
         Play.Boot();
-        Play.Open(1, 3);
+        Play.Open(1, 1);
         List<Play.TileView> fitted = Play.Tiles();
         Assert.All(fitted, t => Assert.InRange(t.X, 0, 720));
         float Spread(List<Play.TileView> tiles)
@@ -195,6 +204,7 @@ public class JobTests
         Assert.Contains("Sound: zoomin", Play.Do("press Zoom"));
         List<Play.TileView> zoomed = Play.Tiles();
         Assert.True(Spread(zoomed) > Spread(fitted) * 1.4f);
+        Assert.Contains(zoomed, t => t.X >= 0 && t.X <= 720 && t.Y >= 0 && t.Y <= 1280);
         int x = zoomed[0].X;
         Play.Do("drag 360 640 460 640");
         Assert.InRange(Play.Tiles()[0].X - x, 98, 102);
@@ -212,6 +222,7 @@ public class JobTests
         Play.Boot(false);
         Assert.Equal("First Steps", Play.Shown("LevelName"));
         Assert.Equal("100", Play.Shown("Score"));
+        Assert.Equal("6", Play.Shown("Tiles"));
         Assert.Equal(left, Play.Tiles().Select(t => t.Sprite));
 
         // Another level with the same tile count starts from a new deal.
@@ -231,26 +242,34 @@ public class JobTests
         {
             Assert.Contains("Toggle " + name + ": on", Play.Screen);
         }
-        Play.Do("toggle ShowMoves", "press TileSet1", "press Background1");
+        Assert.Contains("Music music: on", Play.Screen);
+        Play.Do("toggle ShowMoves", "toggle ShowFree", "toggle Music", "press TileSet1", "press Background1");
         Assert.Contains("Toggle ShowMoves: off", Play.Screen);
+        Assert.Contains("Music music: off", Play.Screen);
         Assert.Contains("Button TileSet0 (dimmed)\nButton TileSet1\n", Play.Screen + "\n");
         Assert.Equal(0, PlayerPrefs.GetInt("ShowMoves", 1));
         Assert.Equal(1, PlayerPrefs.GetInt("Background"));
         Play.Do("press Back");
-        Play.Open(1, 1);
-        Assert.All(Play.Tiles(), t => Assert.StartsWith("tiles1_", t.Sprite));
+        Play.Open(1, 3);
+        List<Play.TileView> tiles = Play.Tiles();
+        Assert.All(tiles, t => Assert.StartsWith("tiles1_", t.Sprite));
+        Assert.Contains(tiles, t => !t.Free);
+        Assert.DoesNotContain(tiles, t => t.Line.Contains("(dimmed)"));
         Assert.Null(Play.Shown("Pairs"));
 
         Play.Do("press Sfx");
         Assert.Equal("off", Play.Shown("SfxOff"));
-        Assert.DoesNotContain("Sound:", Play.Do("tap " + Play.Tiles()[0].At));
+        Play.TileView first = tiles.First(t => t.Free);
+        Assert.DoesNotContain("Sound:", Play.Do("tap " + first.At));
+        Assert.Equal("off", Play.Shown("MusicOff"));
         Play.Do("press Sfx", "press Music");
         AudioAssistant.main.Shot2("NoSuchSound");
         Assert.DoesNotContain("Sound:", Play.Do());
-        Assert.Contains("Sound: select", Play.Do("tap " + Play.Tiles().First(t => t.Sprite != Play.Tiles()[0].Sprite).At));
+        Assert.Contains("Sound: select", Play.Do("tap " + tiles.First(t => t.Free && t.Sprite != first.Sprite).At));
         Assert.Null(Play.Shown("SfxOff"));
-        Assert.Equal("off", Play.Shown("MusicOff"));
-        Assert.Equal(0, PlayerPrefs.GetInt("Music", 1));
+        Assert.Null(Play.Shown("MusicOff"));
+        Assert.Contains("Music music: on", Play.Screen);
+        Assert.Equal(1, PlayerPrefs.GetInt("Music", 1));
     }
 
     [Fact]
@@ -422,6 +441,9 @@ public class JobTests
     public void Job17_SocialLogInAndOutWithShareAndInvite()
     {
         Play.Boot();
+        Play.Do("press Play", "press Open 1", "press Level 1");
+        Assert.DoesNotContain("Button Invite", Play.Screen);
+        Play.Do("press Back", "press Back", "press Back");
         Assert.Contains("Button Connect [fbLogIn]", Play.Screen);
         Assert.DoesNotContain("Button Invite", Play.Screen);
         Assert.NotNull(Play.Shown("LogInHint"));
@@ -430,6 +452,9 @@ public class JobTests
         Assert.Null(Play.Shown("LogInHint"));
         Assert.Contains("Analytics: game_Invite", Play.Do("press Invite"));
         Assert.Contains("Analytics: game_ShareScore", Play.Do("press Share"));
+        Play.Do("press Play", "press Open 1", "press Level 1");
+        Assert.Contains("Button Invite", Play.Screen);
+        Play.Do("press Back", "press Back", "press Back");
         Assert.Contains("Facebook: logged out", Play.Do("press Connect"));
         Assert.Contains("Button Connect [fbLogIn]", Play.Screen);
         Assert.DoesNotContain("Button Invite", Play.Screen);

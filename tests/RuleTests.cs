@@ -82,12 +82,13 @@ public class RuleTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 10);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 1000);
+            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 500);
         });
-        Assert.Equal("13", Play.Shown("Shuffles"));
+        // One whole interval of 300 s has passed; the countdown is what is left of the next.
+        Assert.Equal("11", Play.Shown("Shuffles"));
         Play.Do("wait 3");
-        Assert.Equal("13", Play.Shown("Shuffles"));
-        Assert.Matches("^0[234]:\\d\\d$", Play.Shown("ShuffleTimer"));
+        Assert.Equal("11", Play.Shown("Shuffles"));
+        Assert.Matches("^0[12]:\\d\\d$", Play.Shown("ShuffleTimer"));
 
         Play.Boot(true, () =>
         {

@@ -220,6 +220,8 @@ namespace UnityEngine
     {
         public bool mute { get; set; }
         public float pitch { get; set; } = 1;
+        /// <summary>The track the source plays while active (the music).</summary>
+        public AudioClip clip { get; set; }
 
         public void PlayOneShot(AudioClip clip)
         {
