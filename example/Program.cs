@@ -174,9 +174,10 @@ public static class Host
             {
                 Vector3 p = Camera.main.WorldToScreenPoint(t.transform.position);
                 Sprite sprite = t.GetComponentsInChildren<SpriteRenderer>()[1].sprite;
-                string anim = t.GetComponent<Animator>().LastTrigger;
+                Animator animator = t.GetComponent<Animator>();
+                string anim = animator.LastTrigger;
                 sb.AppendLine("Tile " + (sprite != null ? sprite.name : "none") + " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y)
-                    + (t.IsSelectable() ? " free" : " blocked") + (t.GetComponent<Animator>().GetBool("Selectable") ? string.Empty : " (dimmed)")
+                    + (t.IsSelectable() ? " free" : " blocked") + (animator.GetBool("Selectable") ? string.Empty : " (dimmed)")
                     + (anim == "Select" || anim == "Hint" ? " (" + anim + ")" : string.Empty));
             }
         }

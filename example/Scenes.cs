@@ -78,6 +78,12 @@ public static class Scenes
         return Resources.LoadAll<TextAsset>("Levels/" + folder).Where(l => l.name.StartsWith("L_")).ToArray();
     }
 
+    /// <summary>The Resources folder of a world's level files.</summary>
+    static string LevelFolder(string world)
+    {
+        return PremiumWorlds.Contains(world) ? world : world.Replace('_', ' ');
+    }
+
     static LocalizationAssistant Managers(GameObject go, bool purchases)
     {
         go.AddComponent<AnalyticsAndAdsAssistant>();
@@ -142,7 +148,7 @@ public static class Scenes
         Btn("Settings", main.transform, () => panels.ShowPanel("Settings"), panels.PlayClick);
         Button random = Btn("Random", main.transform);
         RandomLevelButton randomLevel = random.gameObject.AddComponent<RandomLevelButton>();
-        randomLevel.levels = Worlds.Except(PremiumWorlds).SelectMany(w => LevelFiles(w.Replace('_', ' '))).ToArray();
+        randomLevel.levels = Worlds.Except(PremiumWorlds).SelectMany(w => LevelFiles(LevelFolder(w))).ToArray();
         random.onClick.AddListener(randomLevel.StartRandomLevel);
         Btn("Exit", main.transform, panels.ExitGame);
         social.connectButton = Btn("Connect", main.transform, social.LogInOut);
@@ -255,7 +261,7 @@ public static class Scenes
         LevelList list = root.AddComponent<LevelList>();
         list.social = social;
         list.playedLevelColor = new Color(0.4f, 0.8f, 0.4f);
-        list.levelFiles = LevelFiles(world == "world_22_2" ? "world_22_2" : world.Replace('_', ' '));
+        list.levelFiles = LevelFiles(LevelFolder(world));
         list.levelScroll = Obj("Scroll", root.transform);
         GameObject container = Obj("Container", list.levelScroll.transform);
         list.container = container.AddComponent<RectTransform>();
@@ -384,7 +390,8 @@ public static class Scenes
         UnityAction backToGame = () => hud.SetActive(true);
         ui.noMoreShufflesPanel = Window("OutOfShuffles", canvas.transform, false, backToGame);
         Labels(labels, ui.noMoreShufflesPanel.transform, "OutOfShufflesTitle");
-        Btn("WatchAd", ui.noMoreShufflesPanel.transform, ui.WatchAdForShuffles, () => ui.noMoreShufflesPanel.SetActive(false), backToGame);
+        WindowUtil shuffleWindow = ui.noMoreShufflesPanel.GetComponent<WindowUtil>();
+        Btn("WatchAd", ui.noMoreShufflesPanel.transform, ui.WatchAdForShuffles, shuffleWindow.Deactivate, backToGame);
         ui.noAdsAvailable = Window("NoAds", canvas.transform);
         Labels(labels, ui.noAdsAvailable.transform, "NoAdsTitle");
 
