@@ -154,6 +154,7 @@ public static class Scenes
         social.connectButton = Btn("Connect", main.transform, social.LogInOut);
         social.fbLogIn = Art("fbLogIn");
         social.fbLogOut = Art("fbLogOut");
+        social.loadFriends = true;
         Btn("Share", main.transform, social.ShareScore);
         Button invite = Btn("Invite", main.transform, social.Invite);
         social.showIfLoggedIn = new[] { invite.gameObject };

@@ -79,6 +79,17 @@ public class SocialStuff : MonoBehaviour
             }
         }
 
+        if (loggedin && loadFriends)
+        {
+            GameModel.Instance.friendCache.Clear();
+            foreach (FacebookFriend f in FB.Friends)
+            {
+                GameModel.Instance.friendCache.Add(new Friend { id = f.id, name = f.name, picUrl = f.picUrl });
+            }
+            if (GameModel.Instance.friendCache.Count > 0)
+                StartCoroutine(LoadPic(GameModel.Instance.friendCache[0]));
+        }
+
     }
 
 

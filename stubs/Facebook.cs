@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK's sign-in (Facebook.Unity.FB): initializing and logging in
-// succeed at once, with no network.
+// succeed at once, with no network. The logged-in player has no friends unless a test sets
+// FB.FriendsForTests.
 using System;
 using UnityEngine;
 
@@ -9,6 +10,15 @@ namespace Facebook.Unity
     {
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
+
+        // Stand-in only: lets a test give the player friends. The program never sets it.
+        public static FacebookFriend[] FriendsForTests = new FacebookFriend[0];
+
+        /// <summary>The logged-in player's friends, as the friends list of the player's account answers.</summary>
+        public static FacebookFriend[] Friends
+        {
+            get { return IsLoggedIn ? FriendsForTests : new FacebookFriend[0]; }
+        }
 
         public static void Init(Action onInitComplete)
         {
@@ -34,5 +44,12 @@ namespace Facebook.Unity
             IsLoggedIn = false;
             Debug.Log("Facebook: logged out");
         }
+    }
+
+    public class FacebookFriend
+    {
+        public string id;
+        public string name;
+        public string picUrl;
     }
 }

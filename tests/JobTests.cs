@@ -447,7 +447,17 @@ public class JobTests
         Assert.Contains("Button Connect [fbLogIn]", Play.Screen);
         Assert.DoesNotContain("Button Invite", Play.Screen);
         Assert.NotNull(Play.Shown("LogInHint"));
-        Assert.Contains("Facebook: logged in", Play.Do("press Connect"));
+        using (LocalWeb web = new LocalWeb(url => url.StartsWith("http://pics.example/") ? string.Empty : null))
+        {
+            Facebook.Unity.FB.FriendsForTests = new[] {
+                new Facebook.Unity.FacebookFriend { id = "11", name = "Ann", picUrl = "http://pics.example/11.png" },
+                new Facebook.Unity.FacebookFriend { id = "12", name = "Bob", picUrl = "http://pics.example/12.png" } };
+            Assert.Contains("Facebook: logged in", Play.Do("press Connect"));
+            Assert.Equal(new[] { "http://pics.example/11.png", "http://pics.example/12.png" }, web.Requests);
+            Play.Do("press Play", "press Open 1");
+            Assert.Equal("scores.example:443", web.Requests.Last());
+            Play.Do("press Back", "press Back");
+        }
         Assert.Contains("Button Connect [fbLogOut]", Play.Screen);
         Assert.Null(Play.Shown("LogInHint"));
         Assert.Contains("Analytics: game_Invite", Play.Do("press Invite"));

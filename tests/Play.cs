@@ -37,6 +37,7 @@ public static class Play
             field.Key.SetValue(null, field.Value);
         }
         Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.FriendsForTests = new Facebook.Unity.FacebookFriend[0];
         UnityEngine.Purchasing.StandInStore.PaysForTests = false;
         if (fresh)
         {
