@@ -105,6 +105,20 @@ public static class Scenes
         labels.AddRange(keys.Select(k => Label(k, parent).gameObject));
     }
 
+    /// <summary>Three hidden holders of a friend's score: "Name", "Best" and "Pic".</summary>
+    static GameObject[] FriendHolders(Transform parent)
+    {
+        GameObject[] holders = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            holders[i] = Obj("Friend", parent, false);
+            Label("Name", holders[i].transform);
+            Label("Best", holders[i].transform);
+            Obj("Pic", holders[i].transform).AddComponent<Image>();
+        }
+        return holders;
+    }
+
     static void MainScene()
     {
         GameObject model = Obj("GameModel", null);
@@ -288,15 +302,7 @@ public static class Scenes
         Label("Title", details.transform);
         list.yourBestScore = Label("YourBest", details.transform);
         list.levelThumb = Obj("Thumb", details.transform).AddComponent<Image>();
-        list.friendScoreHolders = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject holder = Obj("Friend", details.transform, false);
-            Label("Name", holder.transform);
-            Label("Best", holder.transform);
-            Obj("Pic", holder.transform).AddComponent<Image>();
-            list.friendScoreHolders[i] = holder;
-        }
+        list.friendScoreHolders = FriendHolders(details.transform);
         Btn("Start", details.transform, list.StartGame);
         list.inviteButton = Btn("Invite", details.transform, social.Invite).gameObject;
         social.showIfLoggedIn = new[] { list.inviteButton };
@@ -375,6 +381,7 @@ public static class Scenes
         labels.AddRange(new[] { ui.winTitle.gameObject, ui.failTitle.gameObject });
         ui.scoreText = Label("FinalScore", over.transform);
         ui.bestText = Label("BestScore", over.transform);
+        ui.friendScoreHolders = FriendHolders(over.transform);
         ui.cupImage = Label("Cup", over.transform, "(cup)").gameObject;
         ui.winParticles = Obj("Fireworks", over.transform);
         ui.retryButton = Btn("Restart", over.transform, ui.Restart, () => over.SetActive(false)).gameObject;

@@ -32,6 +32,7 @@ public class GameUIManager : MonoBehaviour
     public GameObject movesLeft;
 
     public GameObject[] hideOnGameOver;
+    public GameObject[] friendScoreHolders;
 
 
     public SpriteRenderer background;
@@ -322,6 +323,7 @@ public class GameUIManager : MonoBehaviour
 
     void FillFriendScores( string level)
     {
+        LevelList.FillFriendScores(friendScoreHolders, friendScoresBuffer, level);
     }
 
     private void OnDestroy()

@@ -110,7 +110,7 @@ public class LevelList : MonoBehaviour {
 			}
 		}
 		yourBestScore.text = GameModel.Instance.BestScore(ta.name).ToString();
-		FillFriendScores(ta.name);
+		FillFriendScores(friendScoreHolders, friendScoresBuffer, ta.name);
 	}
 
     private void Instance_friendScoresLoadedListener(string[] levels, string data)
@@ -118,7 +118,7 @@ public class LevelList : MonoBehaviour {
 		friendScoresBuffer = (string)data.Clone();
     }
 
-	private void FillFriendScores(string level) {
+	public static void FillFriendScores(GameObject[] friendScoreHolders, string friendScoresBuffer, string level) {
 		int fi = 0;
 		int scoreCount = 0;
 		// Lines are "level|friendId|score", and lines with any other field count are skipped.

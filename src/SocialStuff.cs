@@ -100,6 +100,8 @@ public class SocialStuff : MonoBehaviour
 
 
         int ind = GameModel.Instance.friendCache.IndexOf(f);
+        f.pic = www.texture;
+        GameModel.Instance.friendCache[ind] = f;
         if (GameModel.Instance.friendCache.Count > ind + 1)
             StartCoroutine(LoadPic(GameModel.Instance.friendCache[ind + 1]));
     }

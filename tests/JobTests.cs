@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -457,6 +458,15 @@ public class JobTests
             Play.Do("press Play", "press Open 1");
             Assert.Equal("scores.example:443", web.Requests.Last());
             Play.Do("press Back", "press Back");
+            Play.OpenCustom("L_Duo", 2, 10, 1, 8, 10, 1, 14, 10, 1, 20, 10, 1);
+            Assert.True(Play.MatchPair() && Play.MatchPair());
+            typeof(GameModel).GetMethod("OnFriendScoresLoaded", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameModel.Instance,
+                new object[] { new[] { "L_Duo" }, "L_Duo|11|500\nL_Duo|12|300\nL_Other|11|999" });
+            string over = Play.Screen;
+            Assert.Contains("Text Name: Ann\nText Best: 500\nImage Pic [http://pics.example/11.png]\n", over);
+            Assert.Contains("Text Name: Bob\nText Best: 300\nImage Pic [http://pics.example/12.png]\n", over);
+            Assert.DoesNotContain("999", over);
+            Play.Do("press Quit", "press Back", "press Back");
         }
         Assert.Contains("Button Connect [fbLogOut]", Play.Screen);
         Assert.Null(Play.Shown("LogInHint"));
