@@ -53,11 +53,10 @@ public class BoardManager : MonoBehaviour {
 		if (curTile == null) {
 			curTile = (TextAsset)Resources.Load("Levels/World 7/L_World 7_Level 98", typeof(TextAsset));
 		}
-		AnalyticsAndAdsAssistant.main.LogGameEvent("LevelStart", curTile.name);
-
 		LoadTileSymbols();
 
 		if (curTile != null) {
+			AnalyticsAndAdsAssistant.main.LogGameEvent("LevelStart", curTile.name);
 			string str = curTile.text; // pull from the object		
 			manager.level.LoadFromText(str); // load to text
 			manager.level.Validate();
@@ -386,7 +385,7 @@ public class BoardManager : MonoBehaviour {
 					wrapper.transform.parent = gameObject.transform;
 					GameObject g = Instantiate(tilePrefab);
 					g.transform.parent = wrapper.transform;
-					g.transform.position.Set(0, 0, 0);
+					g.transform.position = Vector3.zero;
 					Tile t = g.GetComponent<Tile>();
 					count++;
 

@@ -38,7 +38,7 @@ public class GameModel : MonoBehaviour
     public event ScoreChangedListener scoreChangedListener;
     public event FriendScoresLoadedListener friendScoresLoadedListener;
 
-    private static float lastShuffleUse = 0;
+    private static double lastShuffleUse = 0;
     private List<string> levelNames = new List<string>();
 
     private void Awake()
@@ -58,9 +58,9 @@ public class GameModel : MonoBehaviour
             LoadParameters();
             StartCoroutine(ShuffleGenerator());
 
-            // Marks today by day of year; DaysPlayedInRow reads these keys, so this must run after
-            // LoadParameters or today would not count yet.
-            PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.DayOfYear, 1);
+            // Marks today by day of year with the year as its value; DaysPlayedInRow reads these
+            // keys, so this must run after LoadParameters or today would not count yet.
+            PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.DayOfYear, DateTime.Today.Year);
             PlayerPrefs.Save();
 
             TextAsset[] levels = Resources.LoadAll<TextAsset>("Levels/");
@@ -130,8 +130,9 @@ public class GameModel : MonoBehaviour
         }
         json += "}";
         byte[] pData = Encoding.ASCII.GetBytes(json.ToCharArray());
-        // The JSON goes as Base64 so quotes and braces pass through form encoding.
-        string data = "s=" + Convert.ToBase64String(pData) + "&i=" + myFBId;
+        // The JSON goes as Base64 so quotes and braces pass through form encoding; the Base64 is
+        // escaped so its plus signs do not turn into spaces.
+        string data = "s=" + Uri.EscapeDataString(Convert.ToBase64String(pData)) + "&i=" + myFBId;
         WWW www = new WWW("https://scores.example/mjp", Encoding.ASCII.GetBytes(data));
         yield return www;
     }
@@ -169,7 +170,7 @@ public class GameModel : MonoBehaviour
             }
             json += "] }";
             byte[] pData = Encoding.ASCII.GetBytes(json.ToCharArray());
-            string data = "fp=" + Convert.ToBase64String(pData) + "&i=" + myFBId;
+            string data = "fp=" + Uri.EscapeDataString(Convert.ToBase64String(pData)) + "&i=" + myFBId;
             WWW www = new WWW("https://scores.example/mjg", Encoding.ASCII.GetBytes(data));
             yield return www;
             OnFriendScoresLoaded(levelnames, www.text);
@@ -224,7 +225,7 @@ public class GameModel : MonoBehaviour
     {
         if (Instance == this)
         {
-            PlayerPrefs.SetFloat("lastShuffleUse", lastShuffleUse);
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)lastShuffleUse);
             Debug.Log("Saving lastSHuffle use: " + lastShuffleUse);
             PlayerPrefs.SetInt("shuffles", shuffleCount);
             PlayerPrefs.SetInt("lastWorld", lastWorld);
@@ -244,14 +245,15 @@ public class GameModel : MonoBehaviour
             int no = int.Parse(parts[0]);
             Shuffles += no;
         }
-        // Claims are keyed by day of year, so the same day next year reads as already claimed.
-        PlayerPrefs.SetInt("reward_" + DateTime.Today.DayOfYear, 1);
+        // Claims are keyed by day of year and hold the year, so last year's claim on the same day
+        // does not count.
+        PlayerPrefs.SetInt("reward_" + DateTime.Today.DayOfYear, DateTime.Today.Year);
         PlayerPrefs.Save();
     }
 
     public bool DailyRewardClaimed()
     {
-        return PlayerPrefs.GetInt("reward_" + DateTime.Today.DayOfYear, 0) == 1;
+        return PlayerPrefs.GetInt("reward_" + DateTime.Today.DayOfYear, 0) == DateTime.Today.Year;
     }
 
     public void QuitGame()
@@ -293,7 +295,7 @@ public class GameModel : MonoBehaviour
         for (int i = 1; i < 14; i++)
         {
             DateTime time = DateTime.Today.AddDays(-i);
-            if (PlayerPrefs.GetInt("dayPlayed_" + time.DayOfYear, 0) == 1)
+            if (PlayerPrefs.GetInt("dayPlayed_" + time.DayOfYear, 0) == time.Year)
             {
                 days++;
             }
@@ -313,14 +315,14 @@ public class GameModel : MonoBehaviour
     {
         while(true)
         { 
-            // Times are seconds since 2016-01-01 UTC as a float, so lastShuffleUse saved in
-            // PlayerPrefs stays comparable across restarts.
-            float timeNow = (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
+            // Times are seconds since 2016-01-01 UTC, so lastShuffleUse saved in PlayerPrefs stays
+            // comparable across restarts; they are kept as doubles, as a float is 32 s coarse here.
+            double timeNow = (DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
             if (timeNow - lastShuffleUse > SHUFFLE_REPLENISH_INTERVAL && shuffleCount < SHUFFLE_MAX)
             {
                 // Whole intervals elapsed, e.g. with a 300 s interval and 1000 s since last use
                 // this gives floor(3.33) = 3 shuffles.
-                int timePassed = Mathf.FloorToInt((timeNow - lastShuffleUse) / SHUFFLE_REPLENISH_INTERVAL);
+                int timePassed = Mathf.FloorToInt((float)((timeNow - lastShuffleUse) / SHUFFLE_REPLENISH_INTERVAL));
                 // Caps the refill so Shuffles never goes above SHUFFLE_MAX from this path.
                 if (shuffleCount + timePassed >= SHUFFLE_MAX)
                 {
@@ -336,7 +338,7 @@ public class GameModel : MonoBehaviour
             {
                 // Seconds until the next shuffle; when already at max this value keeps shrinking
                 // and only the maxed flag is meaningful.
-                OnShuffleCountdown(Mathf.CeilToInt(SHUFFLE_REPLENISH_INTERVAL - timeNow + lastShuffleUse), Shuffles >= SHUFFLE_MAX);
+                OnShuffleCountdown(Mathf.CeilToInt((float)(SHUFFLE_REPLENISH_INTERVAL - timeNow + lastShuffleUse)), Shuffles >= SHUFFLE_MAX);
             }
             yield return new WaitForSeconds(1.0f);
         }
@@ -372,13 +374,13 @@ public class GameModel : MonoBehaviour
         int curLives = shuffleCount;
         if (curLives < SHUFFLE_MAX)
         {
-            float lastLifeTime = lastShuffleUse + SHUFFLE_REPLENISH_INTERVAL;
+            double lastLifeTime = lastShuffleUse + SHUFFLE_REPLENISH_INTERVAL;
             double timeNow = (DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
             // Negative means no recorded use, so the next shuffle is assumed one full interval
             // away.
             if (lastLifeTime < 0)
             {
-                lastLifeTime = (float)(timeNow + SHUFFLE_REPLENISH_INTERVAL);
+                lastLifeTime = timeNow + SHUFFLE_REPLENISH_INTERVAL;
             }
             int timeDiff = (int)Math.Ceiling(lastLifeTime - timeNow);
             int livesLeft = SHUFFLE_MAX - curLives;
@@ -388,12 +390,14 @@ public class GameModel : MonoBehaviour
             }
             else
             {
-                // Each missed interval is treated as a shuffle already earned.
+                // Each missed interval is treated as a shuffle already earned; what is left of the
+                // current one is the wait for the next.
                 while (timeDiff < 0)
                 {
                     timeDiff += (int)SHUFFLE_REPLENISH_INTERVAL;
                     livesLeft--;
                 }
+                secondsResult = timeDiff;
             }
             // The shuffle after the next one needs whole intervals, e.g. 2 missing with 100 s to
             // go gives 100 + 300 = 400 s.
@@ -480,7 +484,7 @@ public class GameModel : MonoBehaviour
             // the generator keeps its own timeline.
             if (shuffleCount > value && shuffleCount == SHUFFLE_MAX)
             {
-                lastShuffleUse = (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
+                lastShuffleUse = (DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
                 SaveParameters();
             }
             shuffleCount = value;

@@ -330,6 +330,7 @@ public class GameUIManager : MonoBehaviour
     {
 
         GameModel.Instance.friendScoresLoadedListener -= Instance_friendScoresLoadedListener;
+        rewardInter.Destroy();
 
     }
 }

@@ -129,7 +129,7 @@ public class InputProcessor : MonoBehaviour
         for (int i = 0; i < tiles.Count; i++)
         {
             screenPos = mainCamera.WorldToViewportPoint(tiles[i].wrapper.transform.position + dragOffset);
-            if (screenPos.x >= 0f && screenPos.x <= 1.0f && screenPos.y >= 0f && screenPos.y <= 1.0f)
+            if (!tiles[i].removed && screenPos.x >= 0f && screenPos.x <= 1.0f && screenPos.y >= 0f && screenPos.y <= 1.0f)
             {
                 //tile on screen
                 return true;

@@ -19,7 +19,7 @@ public class LevelList : MonoBehaviour {
 	public GameObject inviteButton;
 	public Color playedLevelColor;
 
-	private string friendScoresBuffer;
+	private string friendScoresBuffer = string.Empty;
 
 	void Start() {
 		// Container height is item height times level count. For example, 80-unit items and 12

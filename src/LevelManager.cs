@@ -76,9 +76,9 @@ public class LevelProfile
             if (layerNumber == 0)
                 break;
 
+            bool found = false;
             for (int x = 0; x < LevelManager.BOARD_SIZE * 2 - 1; x++)
             {
-                bool found = false;
                 for (int y = 0; y < LevelManager.BOARD_SIZE * 2 - 1; y++)
                 {
                     if (tmpl[x * LevelManager.BOARD_SIZE * 2 + LevelManager.BOARD_SIZE * 2 - 1 - y] == layerNumber)
@@ -112,6 +112,17 @@ public class LevelProfile
                 }
                 if (found)
                     break;
+            }
+            // A cell of the last row or column cannot start a tile, so when only such cells are
+            // this high they are an incomplete tile: they drop by one and the pass goes on.
+            if (!found)
+            {
+                valid = false;
+                for (int i = 0; i < tmpl.Length; i++)
+                {
+                    if (tmpl[i] == layerNumber)
+                        tmpl[i]--;
+                }
             }
         } while (layerNumber > 0);
         return valid;

@@ -17,6 +17,7 @@ public class LocalizationAssistant : MonoBehaviour {
 		public Dictionary<string, string> allStrings;
 		public void OnStartElement (string name, SmallXmlParser.IAttrList attrs) {
 			curName = string.Empty;
+			curStr = string.Empty;
 			for (int i = 0; i < attrs.Length; i++) {
 				if (attrs.GetName(i) == "name") {
 					curName = attrs.GetValue(i);

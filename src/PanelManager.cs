@@ -20,9 +20,9 @@ public class PanelManager : MonoBehaviour {
 		if (GameModel.Instance != null) {
 			GameModel.Instance.shuffleCountDownListener += Main_shuffleCountDownListener;
 			GameModel.Instance.shuffleChangedListener += Main_shuffleChangedListener;
+			// Shows the current count at once instead of waiting for the first event.
+			Main_shuffleChangedListener(GameModel.Instance.Shuffles);
 		}
-		// Shows the current count at once instead of waiting for the first event.
-		Main_shuffleChangedListener(GameModel.Instance.Shuffles);
 	}
 
 	public void PlayClick() {

@@ -25,7 +25,7 @@ public class RandomLevelButton : MonoBehaviour {
 		}
 		Debug.Log(badLevels);
 		Debug.Log(addText);
-		TextAsset level = levels[Mathf.FloorToInt(Random.value * levels.Length)];
+		TextAsset level = levels[Random.Range(0, levels.Length)];
 		GameModel.levelToLoad = level;
 		// Build index 0 is recorded as the origin scene.
 		GameModel.lastWorld = 0;

@@ -96,8 +96,7 @@ public class WorldList : MonoBehaviour {
 	void WorldSelected(string name) {
 		AudioAssistant.main.Shot2("click");
 		string scname = "Scenes/Worlds/" + name;
-		SceneManager.LoadScene(scname);
-		if (SceneManager.GetActiveScene().IsValid()) {
+		if (Application.CanStreamedLevelBeLoaded(scname)) {
 			SceneManager.LoadSceneAsync(scname);
 			if (backButton != null) {
 				backButton.SetActive(false);

@@ -65,6 +65,13 @@ namespace GoogleMobileAds.Api
                 OnAdClosed(this, EventArgs.Empty);
             }
         }
+
+        /// <summary>Releases the ad: it no longer shows nor raises its events.</summary>
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdClosed = null;
+        }
     }
 
     public class AdFailedToLoadEventArgs : EventArgs

@@ -18,8 +18,8 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 7);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
-            PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, 1);
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)Play.Now());
+            PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, DateTime.Today.AddDays(-1).Year);
         });
         // The saved 7 plus the second day's reward of 5.
         Assert.Equal("12", Play.Shown("Shuffles"));
@@ -168,13 +168,13 @@ public class JobTests
         Play.Open(1, 2);
         Assert.Contains("Sound: shuf", Play.Do("press Shuffle", "wait 1"));
         Assert.Equal("49", Play.Shown("Shuffles"));
-        Assert.Matches("^04:[345]\\d$", Play.Shown("ShuffleTimer"));
+        Assert.Matches("^0(4:5\\d|5:00)$", Play.Shown("ShuffleTimer"));
         Assert.Equal(16, Play.Tiles().Count);
 
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 0);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)Play.Now());
         });
         Play.Open(1, 2);
         Play.Do("press Shuffle");
@@ -371,15 +371,18 @@ public class JobTests
     [Fact]
     public void Job14_NotificationScheduledOnPauseOrQuitWhileShufflesAreNotFull()
     {
+        float lastUse = (float)(Play.Now() - 100);
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 40);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 100);
+            PlayerPrefs.SetFloat("lastShuffleUse", lastUse);
         });
         string log = Play.Do("pause");
         Assert.Contains("Notification 4567 scheduled: \"Shuffles refilled\" / \"Your shuffles are full again. Come back and play!\"", log);
         int seconds = int.Parse(log.Split("SetNotification: ")[1].Split('\n')[0]);
-        Assert.InRange(seconds, 2900 - 40, 2900 + 40);
+        // The next shuffle one interval after the saved use, to the second, then nine more.
+        double expected = lastUse - Play.Now() + 300 + 9 * 300;
+        Assert.InRange(seconds, expected - 2, expected + 2);
         Assert.Contains("Notification 4567 cancelled", Play.Do("resume"));
         log = Play.Do("press Exit");
         Assert.Contains("Notification 4567 scheduled", log);
@@ -396,7 +399,7 @@ public class JobTests
     [Fact]
     public void Job15_DailyRewardShownAndClaimedOncePerDay()
     {
-        Play.Boot(true, () => PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, 1));
+        Play.Boot(true, () => PlayerPrefs.SetInt("dayPlayed_" + DateTime.Today.AddDays(-1).DayOfYear, DateTime.Today.AddDays(-1).Year));
         Assert.Equal("2", Play.Shown("DayCount"));
         Assert.Equal("5 shuffles", Play.Shown("RewardDesc"));
         Assert.Equal("55", Play.Shown("Shuffles"));
@@ -414,7 +417,7 @@ public class JobTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 49);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)Play.Now());
             PlayerPrefs.SetInt("GamesWon", 14);
         });
         Play.Do("press Close", "press Play", "wait 1");
@@ -507,6 +510,10 @@ public class JobTests
         Assert.Equal(1, level.lastTileCount);
         level.LoadFromText("Half\n1\n11\n");
         Assert.False(level.Validate());
+        // A digit at the end of a row, above a tile in the last two columns, is an incomplete tile.
+        Assert.True(level.LoadFromText("Edge\n1\n" + new string('0', 30) + "12\n" + new string('0', 30) + "11"));
+        Assert.False(level.Validate());
+        Assert.Equal(1, level.lastTileCount);
 
         Play.Open(1, 3);
         UnityEngine.Object.FindObjectOfType<BoardManager>().GenerateBoardForEditor();

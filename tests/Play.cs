@@ -95,9 +95,9 @@ public static class Play
     }
 
     /// <summary>The game's clock for shuffle refills: seconds since 2016-01-01 UTC.</summary>
-    public static float Now()
+    public static double Now()
     {
-        return (float)(DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
+        return (DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
     }
 
     public class TileView

@@ -69,7 +69,7 @@ public class RuleTests
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 0);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now());
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)Play.Now());
         });
         Play.OpenCustom("L_Stack3", stack);
         Assert.True(Play.MatchPair());
@@ -79,21 +79,25 @@ public class RuleTests
     [Fact]
     public void ShufflesRefillOncePerIntervalWithCountdown()
     {
+        float lastUse = (float)(Play.Now() - 1000);
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 10);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 500);
+            PlayerPrefs.SetFloat("lastShuffleUse", lastUse);
         });
-        // One whole interval of 300 s has passed; the countdown is what is left of the next.
-        Assert.Equal("11", Play.Shown("Shuffles"));
+        // Three whole intervals of 300 s have passed, and the clock moves on by all three; the
+        // countdown is what is left of the fourth, to the second.
+        Assert.Equal("13", Play.Shown("Shuffles"));
         Play.Do("wait 3");
-        Assert.Equal("11", Play.Shown("Shuffles"));
-        Assert.Matches("^0[12]:\\d\\d$", Play.Shown("ShuffleTimer"));
+        Assert.Equal("13", Play.Shown("Shuffles"));
+        string[] timer = Play.Shown("ShuffleTimer").Split(':');
+        double left = lastUse - Play.Now() + 4 * 300;
+        Assert.InRange(int.Parse(timer[0]) * 60 + int.Parse(timer[1]), left - 2, left + 2);
 
         Play.Boot(true, () =>
         {
             PlayerPrefs.SetInt("shuffles", 49);
-            PlayerPrefs.SetFloat("lastShuffleUse", Play.Now() - 400);
+            PlayerPrefs.SetFloat("lastShuffleUse", (float)(Play.Now() - 400));
         });
         Play.Do("wait 2");
         Assert.Equal("50", Play.Shown("Shuffles"));

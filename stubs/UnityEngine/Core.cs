@@ -712,16 +712,19 @@ namespace UnityEngine
 
         internal static void LoadScene(string name)
         {
-            for (int i = 0; i < buildList.Count; i++)
+            int index = SceneIndex(name);
+            if (index < 0)
             {
-                string path = buildList[i].Key;
-                if (path == name || path.EndsWith("/" + name))
-                {
-                    pendingScene = i;
-                    return;
-                }
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+                return;
             }
-            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
+            pendingScene = index;
+        }
+
+        /// <summary>The build index of the scene with this path or name, or -1.</summary>
+        internal static int SceneIndex(string name)
+        {
+            return buildList.FindIndex(s => s.Key == name || s.Key.EndsWith("/" + name));
         }
 
         internal static void LoadScene(int index)

@@ -250,6 +250,12 @@ namespace UnityEngine
         /// <summary>Host: the device's language.</summary>
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
+        /// <summary>Whether the scene is in the host's build list.</summary>
+        public static bool CanStreamedLevelBeLoaded(string levelName)
+        {
+            return EngineHost.SceneIndex(levelName) >= 0;
+        }
+
         public static void OpenURL(string url)
         {
             Console.WriteLine("Open URL: " + url);
