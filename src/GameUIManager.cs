@@ -219,12 +219,12 @@ public class GameUIManager : MonoBehaviour
 
     void Inter_OnAdClosed(object sender, System.EventArgs e)
     {
-        GameModel.Instance.Shuffles += 5;
+        GameModel.Instance.Shuffles += EXTRA_SHUFFLE_COUNT;
         boardManager.DoShuffle();
 
         LoadAd();
 
-        AnalyticsAndAdsAssistant.main.LogAdEvent("successAdmob", "shuffles", 5);
+        AnalyticsAndAdsAssistant.main.LogAdEvent("successAdmob", "shuffles", EXTRA_SHUFFLE_COUNT);
     }
 
     void GameOver()
