@@ -57,8 +57,7 @@ public class BoardManager : MonoBehaviour {
 
 		if (curTile != null) {
 			AnalyticsAndAdsAssistant.main.LogGameEvent("LevelStart", curTile.name);
-			string str = curTile.text; // pull from the object		
-			manager.level.LoadFromText(str); // load to text
+			manager.level.LoadFromText(curTile.text);
 			manager.level.Validate();
 			GameModel.activeLevel = curTile.name;
 			GenerateBoard();
@@ -520,8 +519,7 @@ public class BoardManager : MonoBehaviour {
 			tileCount = count;
 			for (int i = 0; i < tileSet.Count; i++) {
 				tileSet[i].typeId = int.Parse(types[i]);
-				bool stateBool = bool.Parse(states[i]);
-				if (stateBool) { // perfomr the remove
+				if (bool.Parse(states[i])) { // perform the remove
 					// The restore passes true to RemoveSelf, while a click passes false.
 					this.tileSet[i].RemoveSelf(layerOccupation, true);
 				}

@@ -179,8 +179,7 @@ public class GameModel : MonoBehaviour
 
     public int BestScore(string name)
     {
-        int bestScore = PlayerPrefs.GetInt("best_" + name, 0);
-        return bestScore;
+        return PlayerPrefs.GetInt("best_" + name, 0);
     }
 
     public int BestScoreOfCurrent(bool actuallyWon)
@@ -242,8 +241,7 @@ public class GameModel : MonoBehaviour
         {
             string[] parts = reward.Split(' ');
             // Expects rewards like "5 shuffles" with the number first.
-            int no = int.Parse(parts[0]);
-            Shuffles += no;
+            Shuffles += int.Parse(parts[0]);
         }
         // Claims are keyed by day of year and hold the year, so last year's claim on the same day
         // does not count.

@@ -317,7 +317,7 @@ public class GameUIManager : MonoBehaviour
 
     void Instance_friendScoresLoadedListener(string[] levels, string data)
     {
-        friendScoresBuffer = (string)data.Clone();
+        friendScoresBuffer = data;
         FillFriendScores(levels[0]);
     }
 

@@ -89,9 +89,7 @@ public class LevelList : MonoBehaviour {
 		// Falls back to the name with spaces turned into hyphens. For example, "World 1" becomes
 		// "Thumbs/World-1".
 		if (thumb == null) {
-			//fix name
-			string nname = ta.name.Replace(" ", "-");
-			thumb = Resources.Load<Sprite>("Thumbs/" + nname);
+			thumb = Resources.Load<Sprite>("Thumbs/" + ta.name.Replace(" ", "-"));
 		}
 		if (thumb != null) {
 			levelThumb.enabled = true;
@@ -115,7 +113,7 @@ public class LevelList : MonoBehaviour {
 
     private void Instance_friendScoresLoadedListener(string[] levels, string data)
     {
-		friendScoresBuffer = (string)data.Clone();
+		friendScoresBuffer = data;
     }
 
 	public static void FillFriendScores(GameObject[] friendScoreHolders, string friendScoresBuffer, string level) {

@@ -179,8 +179,7 @@ public class LevelProfile
 
     private void PrintArray(int[] tmpl)
     {
-        string line = ToString();
-        Debug.Log(line);
+        Debug.Log(ToString());
     }
 
     public LevelProfile GetClone()

@@ -25,8 +25,7 @@ public class RandomLevelButton : MonoBehaviour {
 		}
 		Debug.Log(badLevels);
 		Debug.Log(addText);
-		TextAsset level = levels[Random.Range(0, levels.Length)];
-		GameModel.levelToLoad = level;
+		GameModel.levelToLoad = levels[Random.Range(0, levels.Length)];
 		// Build index 0 is recorded as the origin scene.
 		GameModel.lastWorld = 0;
 		SceneManager.LoadScene("GameScene");
