@@ -49,17 +49,17 @@ public class BoardManager : MonoBehaviour {
 
 	/** Get file (if available) and make board */
 	void Start() {
-		TextAsset curTile = GameModel.levelToLoad;
-		if (curTile == null) {
-			curTile = (TextAsset)Resources.Load("Levels/World 7/L_World 7_Level 98", typeof(TextAsset));
+		TextAsset levelFile = GameModel.levelToLoad;
+		if (levelFile == null) {
+			levelFile = (TextAsset)Resources.Load("Levels/World 7/L_World 7_Level 98", typeof(TextAsset));
 		}
 		LoadTileSymbols();
 
-		if (curTile != null) {
-			AnalyticsAndAdsAssistant.main.LogGameEvent("LevelStart", curTile.name);
-			manager.level.LoadFromText(curTile.text);
+		if (levelFile != null) {
+			AnalyticsAndAdsAssistant.main.LogGameEvent("LevelStart", levelFile.name);
+			manager.level.LoadFromText(levelFile.text);
 			manager.level.Validate();
-			GameModel.activeLevel = curTile.name;
+			GameModel.activeLevel = levelFile.name;
 			GenerateBoard();
 			GameModel.Instance.Score = 0;
 			RestoreBoardState();
@@ -94,8 +94,8 @@ public class BoardManager : MonoBehaviour {
 	/** Load symbol sprites for the needed batter tileset */
 	public void LoadTileSymbols() {
 		this.symbolSprites.Clear();
-		string tileSet = "Tiles/tiles" + PlayerPrefs.GetInt("TileSet", 0);
-		Sprite[] sprites = Resources.LoadAll<Sprite>(tileSet);
+		string tileSetFolder = "Tiles/tiles" + PlayerPrefs.GetInt("TileSet", 0);
+		Sprite[] sprites = Resources.LoadAll<Sprite>(tileSetFolder);
 		for (int i = 0; i < sprites.Length; i++) {
 			symbolSprites.Add(sprites[i]);
 			// After the 27th sprite a null is inserted, so typeIds from 27 upward map to the

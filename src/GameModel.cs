@@ -365,23 +365,22 @@ public class GameModel : MonoBehaviour
         SaveParameters();
     }
 
-    private int SecondsTillFullLives()
+    private int SecondsTillFullShuffles()
     {
         int secondsResult = 0;
 
-        int curLives = shuffleCount;
-        if (curLives < SHUFFLE_MAX)
+        if (shuffleCount < SHUFFLE_MAX)
         {
-            double lastLifeTime = lastShuffleUse + SHUFFLE_REPLENISH_INTERVAL;
+            double nextShuffleTime = lastShuffleUse + SHUFFLE_REPLENISH_INTERVAL;
             double timeNow = (DateTime.Now.ToUniversalTime() - new DateTime(2016, 1, 1)).TotalSeconds;
             // Negative means no recorded use, so the next shuffle is assumed one full interval
             // away.
-            if (lastLifeTime < 0)
+            if (nextShuffleTime < 0)
             {
-                lastLifeTime = timeNow + SHUFFLE_REPLENISH_INTERVAL;
+                nextShuffleTime = timeNow + SHUFFLE_REPLENISH_INTERVAL;
             }
-            int timeDiff = (int)Math.Ceiling(lastLifeTime - timeNow);
-            int livesLeft = SHUFFLE_MAX - curLives;
+            int timeDiff = (int)Math.Ceiling(nextShuffleTime - timeNow);
+            int shufflesMissing = SHUFFLE_MAX - shuffleCount;
             if (timeDiff > 0)
             {
                 secondsResult = timeDiff;
@@ -393,13 +392,13 @@ public class GameModel : MonoBehaviour
                 while (timeDiff < 0)
                 {
                     timeDiff += (int)SHUFFLE_REPLENISH_INTERVAL;
-                    livesLeft--;
+                    shufflesMissing--;
                 }
                 secondsResult = timeDiff;
             }
             // The shuffle after the next one needs whole intervals, e.g. 2 missing with 100 s to
             // go gives 100 + 300 = 400 s.
-            secondsResult += (livesLeft - 1) * (int)SHUFFLE_REPLENISH_INTERVAL;
+            secondsResult += (shufflesMissing - 1) * (int)SHUFFLE_REPLENISH_INTERVAL;
         }
         Debug.Log("Shuffles full in: " + secondsResult);
 
@@ -415,7 +414,7 @@ public class GameModel : MonoBehaviour
     private void SetNotification()
     {
         
-        int seconds = SecondsTillFullLives();
+        int seconds = SecondsTillFullShuffles();
         // Nothing is scheduled when shuffles are already full.
         if (seconds > 0)
         {

@@ -195,12 +195,12 @@ public class InputProcessor : MonoBehaviour
             boardTrans.localScale = targetScale;
             boardTrans.position = targetPos;
         }
-        Vector3 topLeft = mainCamera.ScreenToWorldPoint(new Vector3(0, 0, 0));     
-        Vector3 bottomRight = mainCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
+        Vector3 bottomLeft = mainCamera.ScreenToWorldPoint(new Vector3(0, 0, 0));     
+        Vector3 topRight = mainCamera.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
         // Half the visible width, matching the half sizes in Bounds.extents; height keeps 90% of
         // the screen.
-        float worldWidth = (bottomRight.x - topLeft.x) / 2;
-        float worldHeight = (bottomRight.y - topLeft.y) * 0.9f / 2;
+        float worldWidth = (topRight.x - bottomLeft.x) / 2;
+        float worldHeight = (topRight.y - bottomLeft.y) * 0.9f / 2;
         
         Bounds outerBoundary = new Bounds();
         int outerCount = 0;
@@ -227,11 +227,11 @@ public class InputProcessor : MonoBehaviour
         // With fewer than two tiles left there is nothing to fit.
         if (outerCount < 2)
             return;
-        float boardWidth = boardTrans.localScale.x;
-        float boardHeight = boardTrans.localScale.y;
+        float boardScaleX = boardTrans.localScale.x;
+        float boardScaleY = boardTrans.localScale.y;
         // Scale is set so the tiles fill 95% of half the width, clamped to 0.5–2.
-        float desiredWidthScale = Mathf.Clamp(worldWidth * 0.95f * boardWidth / outerBoundary.extents.x, 0.5f, 2.0f);
-        float desiredHeightScale = Mathf.Clamp(worldHeight * 0.9f * boardHeight / outerBoundary.extents.y, 0.5f, 1.5f);
+        float desiredWidthScale = Mathf.Clamp(worldWidth * 0.95f * boardScaleX / outerBoundary.extents.x, 0.5f, 2.0f);
+        float desiredHeightScale = Mathf.Clamp(worldHeight * 0.9f * boardScaleY / outerBoundary.extents.y, 0.5f, 1.5f);
         if (zoomMode)
         {
             //instant zoom mode!

@@ -40,7 +40,7 @@ public class Tile : MonoBehaviour
 	}
 
 
-    public void InitTile(int layer_, int x_, int y_, int _layerIndex)
+    public void InitTile(int layer_, int x_, int y_, int sortingOrder)
     {
         anim.SetBool("Selectable", PlayerPrefs.GetInt("ShowFree", 1) == 0);
         anim.CrossFade("TileNonSelectable",0);
@@ -66,7 +66,7 @@ public class Tile : MonoBehaviour
         y = y_;
 
         SetLayer();
-        tileRenderer.sortingOrder = _layerIndex;
+        tileRenderer.sortingOrder = sortingOrder;
 
   
     }

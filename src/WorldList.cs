@@ -27,15 +27,15 @@ public class WorldList : MonoBehaviour {
 			GameObject worldListItem = Create.Prefab(worldListItemPrefab, container);
 			string lname = LocalizationAssistant.main.GetString(sceneNames[i]);
 			int total;
-			int stars;
-			GameModel.Instance.WorldLevelStats(sceneNames[i], out total, out stars);
+			int won;
+			GameModel.Instance.WorldLevelStats(sceneNames[i], out total, out won);
 			Text[] texts = worldListItem.GetComponentsInChildren<Text>();
 			foreach (Text t in texts) {
 				if (t.name == "Title") {
 					t.text = lname;
 				} else if (t.name == "Stats") {
-					// Shown as "stars/total", from WorldLevelStats.
-					t.text = stars + "/" + total;
+					// Shown as "won/total", from WorldLevelStats.
+					t.text = won + "/" + total;
 				}
 			}
 			WorldListItem wli = worldListItem.GetComponent<WorldListItem>();
