@@ -24,24 +24,24 @@ public class InGameCounters : MonoBehaviour {
 		// Subscribed in Awake rather than Start, so board counts raised before Start still reach
 		// the labels. This requires a BoardManager in the scene.
 		board = FindObjectOfType<BoardManager>();
-        board.tileCountListener += Bm_tileCountListener;
-        board.pairCountListener += Bm_pairCountListener;
-		board.chainBonusChangedListener += Bm_chainBonusChangedListener;
+        board.tileCountListener += Board_tileCountListener;
+        board.pairCountListener += Board_pairCountListener;
+		board.chainBonusChangedListener += Board_chainBonusChangedListener;
 	}
 
     // Use this for initialization
     void Start() {
 
-		GameModel.Instance.shuffleChangedListener += Main_shuffleChangedListener;
-		GameModel.Instance.scoreChangedListener += Main_scoreChangedListener;
-		GameModel.Instance.shuffleCountDownListener += Main_shuffleCountDownListener;
+		GameModel.Instance.shuffleChangedListener += Instance_shuffleChangedListener;
+		GameModel.Instance.scoreChangedListener += Instance_scoreChangedListener;
+		GameModel.Instance.shuffleCountDownListener += Instance_shuffleCountDownListener;
 
 		// The labels start from the current values, and the events only update them after that.
 		score.text = GameModel.Instance.Score.ToString();
 		shuffleCount.text = GameModel.Instance.Shuffles.ToString();
 	}
 
-    private void Main_shuffleCountDownListener(int secondsLeft, bool maxed)
+    private void Instance_shuffleCountDownListener(int secondsLeft, bool maxed)
     {
 		if (!maxed) {
 			// TimeSpan prints "hh:mm:ss" and Substring(3) drops the hours. For example, 125
@@ -53,27 +53,27 @@ public class InGameCounters : MonoBehaviour {
 		}
     }
 
-    private void Main_scoreChangedListener(int newScore)
+    private void Instance_scoreChangedListener(int newScore)
     {
 		score.text = newScore.ToString();
     }
 
-    private void Bm_chainBonusChangedListener(float val)
+    private void Board_chainBonusChangedListener(float val)
     {
 		chainCircle.fillAmount = val;
     }
 
-    private void Main_shuffleChangedListener(int newCount)
+    private void Instance_shuffleChangedListener(int newCount)
     {
 		shuffleCount.text = newCount.ToString();
     }
 
-    private void Bm_pairCountListener(int newCount)
+    private void Board_pairCountListener(int newCount)
     {
 		pairCount.text = newCount.ToString();
     }
 
-    private void Bm_tileCountListener(int newCount)
+    private void Board_tileCountListener(int newCount)
     {
 		totalCount.text = newCount.ToString();
     }
@@ -83,12 +83,12 @@ public class InGameCounters : MonoBehaviour {
     /// this destroyed component.
     /// </summary>
     void OnDestroy() {
-        board.tileCountListener -= Bm_tileCountListener;
-        board.pairCountListener -= Bm_pairCountListener;
-		board.chainBonusChangedListener -= Bm_chainBonusChangedListener;
-		GameModel.Instance.shuffleChangedListener -= Main_shuffleChangedListener;
-		GameModel.Instance.scoreChangedListener -= Main_scoreChangedListener;
-		GameModel.Instance.shuffleCountDownListener -= Main_shuffleCountDownListener;
+        board.tileCountListener -= Board_tileCountListener;
+        board.pairCountListener -= Board_pairCountListener;
+		board.chainBonusChangedListener -= Board_chainBonusChangedListener;
+		GameModel.Instance.shuffleChangedListener -= Instance_shuffleChangedListener;
+		GameModel.Instance.scoreChangedListener -= Instance_scoreChangedListener;
+		GameModel.Instance.shuffleCountDownListener -= Instance_shuffleCountDownListener;
 	}	
 
     // Update is called once per frame

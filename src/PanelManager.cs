@@ -18,10 +18,10 @@ public class PanelManager : MonoBehaviour {
 			GameModel.showWorldList = false;
 		}
 		if (GameModel.Instance != null) {
-			GameModel.Instance.shuffleCountDownListener += Main_shuffleCountDownListener;
-			GameModel.Instance.shuffleChangedListener += Main_shuffleChangedListener;
+			GameModel.Instance.shuffleCountDownListener += Instance_shuffleCountDownListener;
+			GameModel.Instance.shuffleChangedListener += Instance_shuffleChangedListener;
 			// Shows the current count at once instead of waiting for the first event.
-			Main_shuffleChangedListener(GameModel.Instance.Shuffles);
+			Instance_shuffleChangedListener(GameModel.Instance.Shuffles);
 		}
 	}
 
@@ -29,14 +29,14 @@ public class PanelManager : MonoBehaviour {
         AudioAssistant.main.Shot2("click");
     }
 
-    private void Main_shuffleChangedListener(int newCount)
+    private void Instance_shuffleChangedListener(int newCount)
     {
 		for (int i = 0; i < shuffleCounters.Length; i++) {
 			shuffleCounters[i].text = newCount.ToString();
 		}
     }
 
-    private void Main_shuffleCountDownListener(int secondsLeft, bool maxed)
+    private void Instance_shuffleCountDownListener(int secondsLeft, bool maxed)
     {
 		string txt = string.Empty;
 		if (!maxed) {
@@ -86,8 +86,8 @@ public class PanelManager : MonoBehaviour {
 
 	void OnDestroy() {
 		if (GameModel.Instance != null) {
-			GameModel.Instance.shuffleCountDownListener -= Main_shuffleCountDownListener;
-			GameModel.Instance.shuffleChangedListener -= Main_shuffleChangedListener;
+			GameModel.Instance.shuffleCountDownListener -= Instance_shuffleCountDownListener;
+			GameModel.Instance.shuffleChangedListener -= Instance_shuffleChangedListener;
 		}
 	}
 }
